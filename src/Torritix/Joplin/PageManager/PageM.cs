@@ -1,6 +1,4 @@
 using System.Windows.Forms;
-using Torritix.Joplin.Global;
-using Torritix.Joplin.Logger;
 
 namespace Torritix.Joplin.PageManager
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Xml;
 using System.Windows.Forms;
-using Torritix.Joplin.Global;
-using Torritix.Joplin.Logger;
 using Torritix.Joplin.DB;
 
 namespace Torritix.Joplin.XmlManager
