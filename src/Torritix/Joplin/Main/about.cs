@@ -123,7 +123,7 @@ namespace Torritix.Joplin.Main
 		{
 			try
 			{
-				string filename = m_RM.WorkingDir+"bin\\version.txt";
+				string filename = m_RM.WorkingDir+"bin/version.txt";
 				StreamReader objFileReader = File.OpenText(filename);
 				lblVersion.Text = objFileReader.ReadLine();
 				objFileReader.Close();			

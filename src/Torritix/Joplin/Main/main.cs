@@ -42,11 +42,11 @@ namespace Torritix.Joplin.Main
         private const string m_SetNodes2 = "root/command[@name='set']/property";
         private const string m_DefPack = "DefaultPackage";
         private const string m_UpdateEXE = "update.exe";
-        private const string m_StartUpPage = @"ui\index.htm";
-        private const string m_XmlGetFile = @"ui\xmls\get.xml";
-        private const string m_XmlSetFile = @"ui\xmls\set.xml";
-        private const string m_XmlActionsFile = @"ui\xmls\actions.xml";
-        private const string m_ActionsTxtFile = @"ui\xmls\actions.txt";
+        private const string m_StartUpPage = @"ui/index.htm";
+        private const string m_XmlGetFile = @"ui/xmls/get.xml";
+        private const string m_XmlSetFile = @"ui/xmls/set.xml";
+        private const string m_XmlActionsFile = @"ui/xmls/actions.xml";
+        private const string m_ActionsTxtFile = @"ui/xmls/actions.txt";
         private UCOMIConnectionPoint icp;
         private Database m_DB;
         private OpenFileDialog openFileDialog1;
@@ -72,11 +72,11 @@ namespace Torritix.Joplin.Main
             // The DB must be assigned before FillDB. Each FillDB loads the file in XmlFile into
             // the table whose name it is given.
             this.m_XmlM.DB = this.m_DB;
-            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui\xmls\get.xml";
+            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/get.xml";
             this.m_XmlM.FillDB("get");
-            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui\xmls\set.xml";
+            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/set.xml";
             this.m_XmlM.FillDB("set");
-            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui\xmls\actions.xml";
+            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/actions.xml";
             this.m_XmlM.FillDB("actions");
             // Cleared so no later call reads a leftover file by accident.
             this.m_XmlM.XmlFile = "";
@@ -143,7 +143,7 @@ namespace Torritix.Joplin.Main
                             }
                             else
                             {
-                                this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui\xmls\get.xml";
+                                this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/get.xml";
                                 this.m_MshtmlM.SaveGetPageState(this.m_DB, this.m_XmlM, true);
                             }
                             this.m_DB.Select("get", "47", "value");
@@ -159,7 +159,7 @@ namespace Torritix.Joplin.Main
                             }
                             else
                             {
-                                this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui\xmls\set.xml";
+                                this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/set.xml";
                                 this.m_MshtmlM.SaveSetPageState(this.m_DB, this.m_XmlM, true);
                             }
                             this.m_DB.Select("get", "47", "value");
@@ -167,7 +167,7 @@ namespace Torritix.Joplin.Main
                             break;
 
                         case "actions":
-                            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui\xmls\actions.xml";
+                            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/actions.xml";
                             this.m_MshtmlM.MaxElems = this.m_DB.Count("actions");
                             this.m_MshtmlM.SaveActionsPageState(this.m_DB);
                             break;
@@ -205,7 +205,7 @@ namespace Torritix.Joplin.Main
                                     this.m_MshtmlM.MaxElems = (this.m_DB.Count("get") + this.m_DB.Count("boothdd")) + this.m_DB.Count("bootdevice");
                                     if (this.m_PageM.OpenXmlResult == "")
                                     {
-                                        this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui\xmls\get.xml";
+                                        this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/get.xml";
                                         this.m_MshtmlM.SaveGetPageState(this.m_DB, this.m_XmlM, true);
                                     }
                                     else
@@ -219,7 +219,7 @@ namespace Torritix.Joplin.Main
                                     this.m_MshtmlM.MaxElems = (this.m_DB.Count("set") + this.m_DB.Count("boothdd")) + this.m_DB.Count("bootdevice");
                                     if (this.m_PageM.OpenXmlResult == "")
                                     {
-                                        this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui\xmls\set.xml";
+                                        this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/set.xml";
                                         this.m_MshtmlM.SaveSetPageState(this.m_DB, this.m_XmlM, true);
                                     }
                                     else
@@ -230,7 +230,7 @@ namespace Torritix.Joplin.Main
                                     break;
 
                                 case "actions":
-                                    this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui\xmls\actions.xml";
+                                    this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/actions.xml";
                                     this.m_MshtmlM.MaxElems = this.m_DB.Count("actions");
                                     this.m_MshtmlM.SaveActionsPageState(this.m_DB);
                                     break;
@@ -305,10 +305,10 @@ namespace Torritix.Joplin.Main
         private void RebuildDB()
         {
             this.m_DB.Drop("get");
-            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui\xmls\get.xml";
+            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/get.xml";
             this.m_XmlM.FillDB("get");
             this.m_DB.Drop("set");
-            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui\xmls\set.xml";
+            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/set.xml";
             this.m_XmlM.FillDB("set");
         }
 
@@ -321,7 +321,7 @@ namespace Torritix.Joplin.Main
             try
             {
                 // set.xml is the file used here for every target page, get included.
-                this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui\xmls\set.xml";
+                this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/set.xml";
                 switch (this.m_PageM.PageTo.ToLower())
                 {
                     case "get":
@@ -440,7 +440,7 @@ namespace Torritix.Joplin.Main
             try
             {
                 object Flags = null;
-                string URL = this.m_RegistryM.WorkingDir + @"ui\index.htm";
+                string URL = this.m_RegistryM.WorkingDir + @"ui/index.htm";
                 this.axWebBrowser1.Navigate(URL, ref Flags, ref Flags, ref Flags, ref Flags);
             }
             catch
@@ -457,7 +457,7 @@ namespace Torritix.Joplin.Main
         {
             this.m_RegistryM.GetFileCtr();
             this.saveFileDialog1.Title = "Save package output file...";
-            this.saveFileDialog1.InitialDirectory = this.m_RegistryM.WorkingDir + @"Client\packages\";
+            this.saveFileDialog1.InitialDirectory = this.m_RegistryM.WorkingDir + @"client/packages/";
             this.saveFileDialog1.Filter = "EXE Files (*.exe)|*.exe";
             this.saveFileDialog1.FileName = "DefaultPackage" + this.m_RegistryM.FileCounter;
             // ValidateNames and CheckPathExists are option flags that default to true. Unless they
@@ -475,7 +475,7 @@ namespace Torritix.Joplin.Main
         private string OpenOpenFileDialog()
         {
             this.openFileDialog1.Title = "Open XML output file...";
-            this.openFileDialog1.InitialDirectory = this.m_RegistryM.WorkingDir + @"Client\packages\";
+            this.openFileDialog1.InitialDirectory = this.m_RegistryM.WorkingDir + @"client/packages/";
             this.openFileDialog1.Filter = "XML Files (*.xml)|*.xml";
             if ((DialogResult.OK == this.openFileDialog1.ShowDialog()) && (this.openFileDialog1.ValidateNames && this.openFileDialog1.CheckPathExists))
             {
@@ -519,11 +519,11 @@ namespace Torritix.Joplin.Main
             currentDir = Directory.GetCurrentDirectory();
             if (this.m_PageM.PageTo.ToLower() == "actions")
             {
-                processPath = this.m_RegistryM.WorkingDir + @"Client\bin\update.exe";
+                processPath = this.m_RegistryM.WorkingDir + @"client/bin/update.exe";
                 processArgs = "-x \"" + this.m_PageM.CommandXml + "\"";
                 // Process.Start with no explicit working directory inherits the current one, so
                 // update.exe runs in client\bin.
-                Directory.SetCurrentDirectory(this.m_RegistryM.WorkingDir + @"client\bin");
+                Directory.SetCurrentDirectory(this.m_RegistryM.WorkingDir + @"client/bin");
                 try
                 {
                     myProcess = Process.Start(processPath, processArgs);
@@ -544,7 +544,7 @@ namespace Torritix.Joplin.Main
                     try
                     {
                         File.Delete(this.m_PageM.CommandXml);
-                        File.Delete(this.m_RegistryM.WorkingDir + @"ui\xmls\actions.txt");
+                        File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
                     }
                     catch
                     {
@@ -561,7 +561,7 @@ namespace Torritix.Joplin.Main
                         // fn is joined to Client\packages\, so it has to be a bare file name in
                         // that folder. It is deleted from there once the package has been
                         // produced.
-                        processArgs = "-f \"" + this.m_RegistryM.WorkingDir + @"Client\packages\" + fn + "\"";
+                        processArgs = "-f \"" + this.m_RegistryM.WorkingDir + @"client/packages/" + fn + "\"";
                         try
                         {
                             myProcess = Process.Start(processPath, processArgs);
@@ -579,7 +579,7 @@ namespace Torritix.Joplin.Main
                             try
                             {
                                 File.Delete(this.m_PageM.CommandXml);
-                                File.Delete(this.m_RegistryM.WorkingDir + @"ui\xmls\actions.txt");
+                                File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
                             }
                             catch
                             {
@@ -587,7 +587,7 @@ namespace Torritix.Joplin.Main
                         }
                         else
                         {
-                            processArgs = "-h \"" + this.m_RegistryM.WorkingDir + @"Client\bin\fh.hdr" + "\"";
+                            processArgs = "-h \"" + this.m_RegistryM.WorkingDir + @"client/bin/fh.hdr" + "\"";
                             try
                             {
                                 myProcess = Process.Start(processPath, processArgs);
@@ -605,7 +605,7 @@ namespace Torritix.Joplin.Main
                                 try
                                 {
                                     File.Delete(this.m_PageM.CommandXml);
-                                    File.Delete(this.m_RegistryM.WorkingDir + @"ui\xmls\actions.txt");
+                                    File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
                                 }
                                 catch
                                 {
@@ -613,7 +613,7 @@ namespace Torritix.Joplin.Main
                             }
                             else
                             {
-                                processArgs = "-a \"" + this.m_RegistryM.WorkingDir + @"ui\xmls\actions.txt" + "\"";
+                                processArgs = "-a \"" + this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt" + "\"";
                                 try
                                 {
                                     myProcess = Process.Start(processPath, processArgs);
@@ -631,7 +631,7 @@ namespace Torritix.Joplin.Main
                                     try
                                     {
                                         File.Delete(this.m_PageM.CommandXml);
-                                        File.Delete(this.m_RegistryM.WorkingDir + @"ui\xmls\actions.txt");
+                                        File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
                                     }
                                     catch
                                     {
@@ -644,12 +644,12 @@ namespace Torritix.Joplin.Main
                                         // The output package is client\bin\setup.exe copied to the
                                         // path chosen in the save dialog, replacing any existing
                                         // file.
-                                        File.Copy(this.m_RegistryM.WorkingDir + @"client\bin\setup.exe", this.m_PageM.PackageFile, true);
+                                        File.Copy(this.m_RegistryM.WorkingDir + @"client/bin/setup.exe", this.m_PageM.PackageFile, true);
                                         File.Delete(this.m_PageM.CommandXml);
-                                        File.Delete(this.m_RegistryM.WorkingDir + @"ui\xmls\actions.txt");
+                                        File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
                                         if (fn != "")
                                         {
-                                            File.Delete(this.m_RegistryM.WorkingDir + @"client\packages\" + fn);
+                                            File.Delete(this.m_RegistryM.WorkingDir + @"client/packages/" + fn);
                                         }
                                     }
                                     catch
@@ -664,7 +664,7 @@ namespace Torritix.Joplin.Main
                     {
                         // For a header file the order is reversed: "-h" with the given file first,
                         // then "-f" with the default fe.exe.
-                        processArgs = "-h \"" + this.m_RegistryM.WorkingDir + @"Client\packages\" + fn + "\"";
+                        processArgs = "-h \"" + this.m_RegistryM.WorkingDir + @"client/packages/" + fn + "\"";
                         try
                         {
                             myProcess = Process.Start(processPath, processArgs);
@@ -683,7 +683,7 @@ namespace Torritix.Joplin.Main
                             try
                             {
                                 File.Delete(this.m_PageM.CommandXml);
-                                File.Delete(this.m_RegistryM.WorkingDir + @"ui\xmls\actions.txt");
+                                File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
                             }
                             catch
                             {
@@ -691,7 +691,7 @@ namespace Torritix.Joplin.Main
                         }
                         else
                         {
-                            processArgs = "-f \"" + this.m_RegistryM.WorkingDir + @"Client\bin\fe.exe" + "\"";
+                            processArgs = "-f \"" + this.m_RegistryM.WorkingDir + @"client/bin/fe.exe" + "\"";
                             try
                             {
                                 myProcess = Process.Start(processPath, processArgs);
@@ -709,7 +709,7 @@ namespace Torritix.Joplin.Main
                                 try
                                 {
                                     File.Delete(this.m_PageM.CommandXml);
-                                    File.Delete(this.m_RegistryM.WorkingDir + @"ui\xmls\actions.txt");
+                                    File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
                                 }
                                 catch
                                 {
@@ -717,7 +717,7 @@ namespace Torritix.Joplin.Main
                             }
                             else
                             {
-                                processArgs = "-a \"" + this.m_RegistryM.WorkingDir + @"ui\xmls\actions.txt" + "\"";
+                                processArgs = "-a \"" + this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt" + "\"";
                                 try
                                 {
                                     myProcess = Process.Start(processPath, processArgs);
@@ -735,7 +735,7 @@ namespace Torritix.Joplin.Main
                                     try
                                     {
                                         File.Delete(this.m_PageM.CommandXml);
-                                        File.Delete(this.m_RegistryM.WorkingDir + @"ui\xmls\actions.txt");
+                                        File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
                                     }
                                     catch
                                     {
@@ -746,12 +746,12 @@ namespace Torritix.Joplin.Main
                                 {
                                     try
                                     {
-                                        File.Copy(this.m_RegistryM.WorkingDir + @"client\bin\setup.exe", this.m_PageM.PackageFile, true);
+                                        File.Copy(this.m_RegistryM.WorkingDir + @"client/bin/setup.exe", this.m_PageM.PackageFile, true);
                                         File.Delete(this.m_PageM.CommandXml);
-                                        File.Delete(this.m_RegistryM.WorkingDir + @"ui\xmls\actions.txt");
+                                        File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
                                         if (fn != "")
                                         {
-                                            File.Delete(this.m_RegistryM.WorkingDir + @"client\packages\" + fn);
+                                            File.Delete(this.m_RegistryM.WorkingDir + @"client/packages/" + fn);
                                         }
                                     }
                                     catch
@@ -766,7 +766,7 @@ namespace Torritix.Joplin.Main
                 else
                 {
                     // With no file name from CreateXml, the default fe.exe and fh.hdr are used.
-                    processArgs = "-f \"" + this.m_RegistryM.WorkingDir + @"Client\bin\fe.exe" + "\"";
+                    processArgs = "-f \"" + this.m_RegistryM.WorkingDir + @"client/bin/fe.exe" + "\"";
                     try
                     {
                         myProcess = Process.Start(processPath, processArgs);
@@ -784,7 +784,7 @@ namespace Torritix.Joplin.Main
                         try
                         {
                             File.Delete(this.m_PageM.CommandXml);
-                            File.Delete(this.m_RegistryM.WorkingDir + @"ui\xmls\actions.txt");
+                            File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
                         }
                         catch
                         {
@@ -792,7 +792,7 @@ namespace Torritix.Joplin.Main
                     }
                     else
                     {
-                        processArgs = "-h \"" + this.m_RegistryM.WorkingDir + @"Client\bin\fh.hdr" + "\"";
+                        processArgs = "-h \"" + this.m_RegistryM.WorkingDir + @"client/bin/fh.hdr" + "\"";
                         try
                         {
                             myProcess = Process.Start(processPath, processArgs);
@@ -810,7 +810,7 @@ namespace Torritix.Joplin.Main
                             try
                             {
                                 File.Delete(this.m_PageM.CommandXml);
-                                File.Delete(this.m_RegistryM.WorkingDir + @"ui\xmls\actions.txt");
+                                File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
                             }
                             catch
                             {
@@ -818,7 +818,7 @@ namespace Torritix.Joplin.Main
                         }
                         else
                         {
-                            processArgs = "-a \"" + this.m_RegistryM.WorkingDir + @"ui\xmls\actions.txt" + "\"";
+                            processArgs = "-a \"" + this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt" + "\"";
                             try
                             {
                                 myProcess = Process.Start(processPath, processArgs);
@@ -836,7 +836,7 @@ namespace Torritix.Joplin.Main
                                 try
                                 {
                                     File.Delete(this.m_PageM.CommandXml);
-                                    File.Delete(this.m_RegistryM.WorkingDir + @"ui\xmls\actions.txt");
+                                    File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
                                 }
                                 catch
                                 {
@@ -846,9 +846,9 @@ namespace Torritix.Joplin.Main
                             {
                                 try
                                 {
-                                    File.Copy(this.m_RegistryM.WorkingDir + @"client\bin\setup.exe", this.m_PageM.PackageFile, true);
+                                    File.Copy(this.m_RegistryM.WorkingDir + @"client/bin/setup.exe", this.m_PageM.PackageFile, true);
                                     File.Delete(this.m_PageM.CommandXml);
-                                    File.Delete(this.m_RegistryM.WorkingDir + @"ui\xmls\actions.txt");
+                                    File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
                                 }
                                 catch
                                 {
@@ -863,8 +863,8 @@ namespace Torritix.Joplin.Main
             {
                 // The get and set packages run the same four stages with the default fe.exe and
                 // fh.hdr.
-                Directory.SetCurrentDirectory(this.m_RegistryM.WorkingDir + @"client\bin");
-                processPath = this.m_RegistryM.WorkingDir + @"Client\bin\update.exe";
+                Directory.SetCurrentDirectory(this.m_RegistryM.WorkingDir + @"client/bin");
+                processPath = this.m_RegistryM.WorkingDir + @"client/bin/update.exe";
                 processArgs = "-x \"" + this.m_PageM.CommandXml + "\"";
                 try
                 {
@@ -883,7 +883,7 @@ namespace Torritix.Joplin.Main
                     try
                     {
                         File.Delete(this.m_PageM.CommandXml);
-                        File.Delete(this.m_RegistryM.WorkingDir + @"ui\xmls\actions.txt");
+                        File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
                     }
                     catch
                     {
@@ -891,7 +891,7 @@ namespace Torritix.Joplin.Main
                 }
                 else
                 {
-                    processArgs = "-f \"" + this.m_RegistryM.WorkingDir + @"Client\bin\fe.exe" + "\"";
+                    processArgs = "-f \"" + this.m_RegistryM.WorkingDir + @"client/bin/fe.exe" + "\"";
                     try
                     {
                         myProcess = Process.Start(processPath, processArgs);
@@ -909,7 +909,7 @@ namespace Torritix.Joplin.Main
                         try
                         {
                             File.Delete(this.m_PageM.CommandXml);
-                            File.Delete(this.m_RegistryM.WorkingDir + @"ui\xmls\actions.txt");
+                            File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
                         }
                         catch
                         {
@@ -917,7 +917,7 @@ namespace Torritix.Joplin.Main
                     }
                     else
                     {
-                        processArgs = "-h \"" + this.m_RegistryM.WorkingDir + @"Client\bin\fh.hdr" + "\"";
+                        processArgs = "-h \"" + this.m_RegistryM.WorkingDir + @"client/bin/fh.hdr" + "\"";
                         try
                         {
                             myProcess = Process.Start(processPath, processArgs);
@@ -935,7 +935,7 @@ namespace Torritix.Joplin.Main
                             try
                             {
                                 File.Delete(this.m_PageM.CommandXml);
-                                File.Delete(this.m_RegistryM.WorkingDir + @"ui\xmls\actions.txt");
+                                File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
                             }
                             catch
                             {
@@ -943,7 +943,7 @@ namespace Torritix.Joplin.Main
                         }
                         else
                         {
-                            processArgs = "-a \"" + this.m_RegistryM.WorkingDir + @"ui\xmls\actions.txt" + "\"";
+                            processArgs = "-a \"" + this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt" + "\"";
                             try
                             {
                                 myProcess = Process.Start(processPath, processArgs);
@@ -961,7 +961,7 @@ namespace Torritix.Joplin.Main
                                 try
                                 {
                                     File.Delete(this.m_PageM.CommandXml);
-                                    File.Delete(this.m_RegistryM.WorkingDir + @"ui\xmls\actions.txt");
+                                    File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
                                 }
                                 catch
                                 {
@@ -971,9 +971,9 @@ namespace Torritix.Joplin.Main
                             {
                                 try
                                 {
-                                    File.Copy(this.m_RegistryM.WorkingDir + @"client\bin\setup.exe", this.m_PageM.PackageFile, true);
+                                    File.Copy(this.m_RegistryM.WorkingDir + @"client/bin/setup.exe", this.m_PageM.PackageFile, true);
                                     File.Delete(this.m_PageM.CommandXml);
-                                    File.Delete(this.m_RegistryM.WorkingDir + @"ui\xmls\actions.txt");
+                                    File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
                                 }
                                 catch
                                 {
@@ -995,7 +995,7 @@ namespace Torritix.Joplin.Main
         /// </summary>
         private void CreateActionTxt()
         {
-            using (StreamWriter f = new StreamWriter(this.m_RegistryM.WorkingDir + @"ui\xmls\actions.txt"))
+            using (StreamWriter f = new StreamWriter(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt"))
             {
                 if (-1 < this.m_PageM.PageTo.ToLower().IndexOf("actions"))
                 {
@@ -1038,7 +1038,7 @@ namespace Torritix.Joplin.Main
         /// </summary>
         private void menuItem2_Click(object sender, EventArgs e)
         {
-            string URL = this.m_RegistryM.WorkingDir + @"ui\htms\index.htm";
+            string URL = this.m_RegistryM.WorkingDir + @"ui/htms/index.htm";
             object Flags = null;
             bool Processed = true;
             this.NewWindow(URL, 0, "", ref Flags, "", ref Processed);

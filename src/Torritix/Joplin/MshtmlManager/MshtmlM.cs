@@ -177,7 +177,7 @@ namespace Torritix.Joplin.MshtmlManager
 						// Downloads the requested resource as a file specified in location 1.
 						try
 						{
-							client.DownloadFile(uri, Reg.WorkingDir+"client\\packages\\"+fileName);
+							client.DownloadFile(uri, Reg.WorkingDir+"client/packages/"+fileName);
 						}
 						catch
 						{
@@ -186,7 +186,7 @@ namespace Torritix.Joplin.MshtmlManager
 						}
 
 						// check package location for file existence
-						if(File.Exists(Reg.WorkingDir+"client\\packages\\"+fileName))
+						if(File.Exists(Reg.WorkingDir+"client/packages/"+fileName))
 						{
 							fn = fileName;
 							retVal = true;
@@ -206,12 +206,12 @@ namespace Torritix.Joplin.MshtmlManager
 
 					try
 					{
-						if(!Directory.Exists(Reg.WorkingDir+"client\\packages\\"))
+						if(!Directory.Exists(Reg.WorkingDir+"client/packages/"))
 						{
-							Directory.CreateDirectory(Reg.WorkingDir+"client\\packages\\");
+							Directory.CreateDirectory(Reg.WorkingDir+"client/packages/");
 						}
 
-						File.Copy(url, Reg.WorkingDir+"client\\packages\\"+fi.Name, true);
+						File.Copy(url, Reg.WorkingDir+"client/packages/"+fi.Name, true);
 
 						fn = fi.Name;
 						return true;
@@ -248,7 +248,7 @@ namespace Torritix.Joplin.MshtmlManager
 			{
 				try
 				{
-					string [] pa = m_PackagePath.Split(new char[]{'\\'});
+					string [] pa = m_PackagePath.Split(new char[]{'\\', '/'});
 					if(pa.Length > 0)
 					{
 						m_CommandXml = m_PackagePath.Substring(0, m_PackagePath.IndexOf(pa[pa.GetUpperBound(0)])) + m_CommandXmlName;
@@ -355,8 +355,8 @@ namespace Torritix.Joplin.MshtmlManager
 			Process proc = null;
 
 			// set working director to bin directory
-			Directory.SetCurrentDirectory(Reg.WorkingDir+"bin\\");
-			string app = Reg.WorkingDir+"bin\\se.exe";
+			Directory.SetCurrentDirectory(Reg.WorkingDir+"bin/");
+			string app = Reg.WorkingDir+"bin/se.exe";
 
 			// start encrypting process
 			try
@@ -379,12 +379,12 @@ namespace Torritix.Joplin.MshtmlManager
 				try
 				{
 					// read encrypted file
-					StreamReader sr = new StreamReader(Reg.WorkingDir+"bin\\cpr.dccu", true);
+					StreamReader sr = new StreamReader(Reg.WorkingDir+"bin/cpr.dccu", true);
 					val = sr.ReadToEnd();
 					sr.Close();
 
 					// delete file after use
-					try{File.Delete(Reg.WorkingDir+"bin\\cpr.dccu");}
+					try{File.Delete(Reg.WorkingDir+"bin/cpr.dccu");}
 					catch{}
 				}
 				catch
