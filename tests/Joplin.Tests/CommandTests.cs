@@ -1,6 +1,9 @@
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Windows.Forms;
 using System.Xml;
 using Xunit;
@@ -90,6 +93,36 @@ namespace Joplin.Tests
 				Assert.Equal("Flash BIOS", ((XmlElement)command.SelectSingleNode("root/command")).GetAttribute("name"));
 				Assert.Equal("Flash.hdr", ((XmlElement)command.SelectSingleNode("root/command")).GetAttribute("url"));
 				Assert.False(File.Exists(d.WorkingDir + "client/packages/bios.hdr"));
+			}
+		}
+
+		[Fact]
+		public void Package_from_the_actions_page_downloads_a_flash_file_given_by_url()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			string site = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+			probe.Stop();
+			using (HttpListener server = new HttpListener())
+			using (Driver d = new Driver())
+			{
+				server.Prefixes.Add(site);
+				server.Start();
+				server.BeginGetContext(request =>
+				{
+					HttpListenerContext context = server.EndGetContext(request);
+					byte[] body = Encoding.ASCII.GetBytes("flash");
+					context.Response.OutputStream.Write(body, 0, body.Length);
+					context.Response.Close();
+				}, null);
+				d.Click("actions.htm?from=get");
+				d.Tick("r0");
+				d.Named<mshtml.IHTMLInputElement>("ta0").value = site + "fw.exe";
+				string package = d.WorkingDir + "client/packages/Web.exe";
+				d.Click("actions.htm?from=cp", d.Choose(package), Driver.Press(DialogResult.Yes), Driver.Press(DialogResult.OK));
+
+				XmlDocument command = Command(package, "command.xml", "fw.exe", "fh.hdr", "actions.txt");
+				Assert.Equal("Flash.exe", ((XmlElement)command.SelectSingleNode("root/command")).GetAttribute("url"));
 			}
 		}
 
