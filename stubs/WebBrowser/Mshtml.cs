@@ -242,7 +242,8 @@ namespace mshtml
 						sb.Append((e.GetAttribute("type") == "checkbox") ? (input.@checked ? "[x] " : "[ ] ") : "[" + input.value + "] ");
 						break;
 					case "select":
-						HTMLOptionElement option = (HTMLOptionElement)((HTMLSelectElement)elem).item(((HTMLSelectElement)elem).selectedIndex, null);
+						HTMLSelectElement select = (HTMLSelectElement)elem;
+						HTMLOptionElement option = (HTMLOptionElement)select.item(select.selectedIndex, null);
 						sb.Append("[" + ((option != null) ? option.text : "") + "] ");
 						break;
 					case "frame":
