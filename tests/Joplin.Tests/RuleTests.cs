@@ -77,6 +77,10 @@ namespace Joplin.Tests
 			xm = Xml(db, "<root><content id='0' title='Flash BIOS' value='' ischecked='0'/><content id='1' title='Reboot' value='na' ischecked='1'/></root>");
 			xm.FillDB("actions");
 			Assert.Equal("1", db.Select("actions", "Reboot", "ischecked"));
+
+			xm = Xml(db, "<root><content id='0' title='Flash BIOS' value='' ischecked='0'></content><content id='1' title='Reboot' value='na' ischecked='1'></content></root>");
+			xm.FillDB("actions");
+			Assert.Equal(2, db.Count("actions"));
 		}
 
 		[Fact]
@@ -90,7 +94,7 @@ namespace Joplin.Tests
 			XmlM xm = Xml(db, "<root><command name='get'><property name='fanSpeed' value='3' outcome='ok' errorcode='0' ischecked='1'/>"
 				+ "<property name='assetTag' value='A-9' outcome='ok' errorcode='0' ischecked='0'/>"
 				+ "<property name='bootHDD' ischecked='1'><device name='Sata' index='1' priority='2' outcome='fail' errorcode='E3'/></property></command></root>");
-			xm.UpdateDB();
+			Assert.True(xm.UpdateDB());
 			Assert.Equal("3", db.Select("get", "1", "value"));
 			Assert.Equal("A-9", db.Select("set", "2", "value"));
 			Assert.Equal("3", db.Select("set", "1", "value"));
@@ -109,6 +113,11 @@ namespace Joplin.Tests
 			Assert.Equal("1", reg.FileCounter);
 
 			Driver.SetRegistry("/tmp/", "1").DeleteValue("WorkingDirectory");
+			reg = new RegistryM();
+			reg.Root = "HKLM";
+			Assert.False(reg.InitReg());
+
+			Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\TORRITIX\DCCU\", true).DeleteValue("CurrentVersion");
 			reg = new RegistryM();
 			reg.Root = "HKLM";
 			Assert.False(reg.InitReg());

@@ -90,12 +90,13 @@ namespace Torritix.Joplin.RegistryManager
 			try 
 			{
 				m_RegRoot = m_RegRoot.OpenSubKey(m_JoplinRegPath);
+				m_CurrVersion = m_RegRoot.GetValue("CurrentVersion").ToString();
+				m_RegRoot.Close();
 			} 
 			catch	
 			{
 				return OK;
 			}
-			m_CurrVersion = m_RegRoot.GetValue("CurrentVersion").ToString();
 
 			// The versioned key is always opened under HKLM, whatever Root was set to.
 			m_RegRoot = Registry.LocalMachine;

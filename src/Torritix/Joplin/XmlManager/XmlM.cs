@@ -51,8 +51,12 @@ namespace Torritix.Joplin.XmlManager
 			}
 			set 
 			{
-				// Setting "" keeps the previous reader, so an earlier file would be read again.
+				// The previous reader is closed, so its file is not left open; setting "" opens no other.
 				m_XmlFile = value;
+				if (m_XReader != null)
+				{
+					m_XReader.Close();
+				}
 				if (m_XmlFile != "")
 				{
 					m_XReader = new XmlTextReader(m_XmlFile);
@@ -88,9 +92,9 @@ namespace Torritix.Joplin.XmlManager
 		/// </summary>
 		public bool UpdateDB()
 		{
-			bool dbOk = false, getOk = false, setOk = false, isBootHdd = false, isBootDevice = false;
-			// Each node is handled in its own try, so a property missing an attribute is skipped
-			// and reading goes on.
+			bool dbOk = true, getOk = false, setOk = false, isBootHdd = false, isBootDevice = false;
+			// Each node is handled in its own try, so a property missing an attribute is skipped,
+			// reading goes on and the method reports false.
 			while (m_XReader.Read())
 			{
 				try
@@ -136,8 +140,6 @@ namespace Torritix.Joplin.XmlManager
 								m_DB.Insert("boothdd", nodeReader.GetAttribute("name").Trim(), nodeReader.GetAttribute("index").Trim(), nodeReader.GetAttribute("priority").Trim(), nodeReader.GetAttribute("outcome").Trim(), nodeReader.GetAttribute("errorcode").Trim(), "1", "0");
 							}
 							isBootHdd = true;
-							// dbOk starts false and is only ANDed, so UpdateDB always returns
-							// false.
 							dbOk &= isBootHdd;
 						}
 					}
@@ -188,7 +190,7 @@ namespace Torritix.Joplin.XmlManager
 						}
 					}
 				}
-				catch {}
+				catch { dbOk = false; }
 			}
 			// The file is parsed again after the reader loop. When it has no set properties, the
 			// set table is synchronized from the get table.
@@ -330,9 +332,7 @@ namespace Torritix.Joplin.XmlManager
 							}
 							break;
 						case "actions":
-							// No end-element check is made here; an end tag carries no attributes,
-							// so this insert throws and the fill stops.
-							if (m_GetSetActionSearchedNode.ToLower() == m_XReader.Name.ToLower())
+							if (m_GetSetActionSearchedNode.ToLower() == m_XReader.Name.ToLower() && m_XReader.NodeType != XmlNodeType.EndElement)
 							{
 								dbOk = m_DB.Insert(tableType, m_XReader.GetAttribute("id").Trim(), m_XReader.GetAttribute("title").Trim(), m_XReader.GetAttribute("value").Trim(), m_XReader.GetAttribute("ischecked").Trim());
 							}
