@@ -76,6 +76,51 @@ namespace Joplin.Tests
 		}
 
 		[Fact]
+		public void Set_package_is_refused_when_the_passwords_cannot_be_encrypted()
+		{
+			// No encryptor: the BIOS password is encrypted before the authorization dialog.
+			using (Driver d = new Driver())
+			{
+				File.Delete(d.WorkingDir + "bin/se.exe");
+				d.Click("set.htm?from=get");
+				d.Tick("cbN5");
+				d.Named<mshtml.IHTMLInputElement>("taN5").value = "s3cret";
+				string package = d.WorkingDir + "client/packages/Set.exe";
+				d.Click("set.htm?from=cp", d.Choose(package), Driver.Press(DialogResult.OK));
+
+				Assert.Equal(new[] { "Save package output file...", "Error Occured" }, d.Dialogs);
+				Assert.False(File.Exists(package));
+			}
+			// The encryptor cannot write its output and exits with an error: the authorization.
+			using (Driver d = new Driver())
+			{
+				Directory.CreateDirectory(d.WorkingDir + "bin/cpr.dccu");
+				d.Click("set.htm?from=get");
+				d.Tick("cbN1");
+				string package = d.WorkingDir + "client/packages/Set.exe";
+				d.Click("set.htm?from=cp", d.Choose(package), Driver.Type("txtAUTH", "admin"), Driver.Press(DialogResult.OK));
+
+				Assert.Equal(new[] { "Save package output file...", "Authorization Dialog", "Error Occured" }, d.Dialogs);
+				Assert.False(File.Exists(package));
+			}
+		}
+
+		[Fact]
+		public void Package_reports_a_packager_that_cannot_be_started()
+		{
+			using (Driver d = new Driver())
+			{
+				File.Delete(d.WorkingDir + "client/bin/update.exe");
+				d.Tick("cbN1");
+				d.Click("get.htm?from=cp", d.Choose(d.WorkingDir + "client/packages/Mine.exe"), Driver.Press(DialogResult.OK));
+
+				Assert.Equal(new[] { "Save package output file...", "Error Occured" }, d.Dialogs);
+				Assert.False(File.Exists(d.WorkingDir + "client/packages/command.xml"));
+				Assert.False(File.Exists(d.WorkingDir + "ui/xmls/actions.txt"));
+			}
+		}
+
+		[Fact]
 		public void Package_from_the_actions_page_carries_the_flash_file()
 		{
 			using (Driver d = new Driver())

@@ -102,6 +102,28 @@ namespace Joplin.Tests
 		}
 
 		[Fact]
+		public void Boot_device_whose_status_is_not_settable_still_shows_its_priority_and_outcome()
+		{
+			using (Driver d = new Driver())
+			{
+				string result = Driver.NewFolder() + "/result.xml";
+				File.WriteAllText(result, "<root><command name='get'><property name='bootDevice' ischecked=\"1\">"
+					+ "<device name='Disk' index='1' status='&lt;No Value&gt;' priority='1' outcome='ok' errorcode='0'/>"
+					+ "<device name='Net' index='2' status='0' priority='2' outcome='fail' errorcode='E9'/></property></command></root>");
+				d.Click("get.htm?from=of", d.Choose(result));
+				d.Click("set.htm?from=get");
+				Assert.Equal(new[] { "1", "2" }, Options(d, "bdPN"));
+
+				d.Named<mshtml.IHTMLSelectElement>("bdDevN").selectedIndex = 1;
+				d.Click("set.htm?from=bd");
+				d.Named<mshtml.IHTMLSelectElement>("bdDevN").selectedIndex = 0;
+				d.Click("set.htm?from=bd");
+				Assert.Equal(0, d.Named<mshtml.IHTMLSelectElement>("bdPN").selectedIndex);
+				Assert.Equal("<font color='green'><b>ok</b></font>", d.Content.getElementById("bdOId").innerHTML);
+			}
+		}
+
+		[Fact]
 		public void Help_opens_the_content_in_a_new_window_and_about_shows_the_version()
 		{
 			using (Driver d = new Driver())

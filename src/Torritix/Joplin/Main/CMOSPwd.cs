@@ -16,7 +16,7 @@ namespace Torritix.Joplin.Main
 		/// Height of one password group (56) plus the 8-pixel gap between groups, so removing a
 		/// group closes its space exactly.
 		/// </summary>
-		private const int OFFSET = 58;
+		private const int OFFSET = 64;
 		private string authPassword;
 		private string biosPassword;
 		private string bootPassword;
@@ -82,7 +82,7 @@ namespace Torritix.Joplin.Main
 				
 			}
 			// Independent of the BIOS check: with both null, buttons move up 2 * OFFSET (201 to
-			// 85) and the form loses 116 pixels.
+			// 73) and the form loses 128 pixels.
 			if (bootPassword == null)
 			{
 				grpBOOT.Hide();

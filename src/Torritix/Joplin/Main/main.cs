@@ -538,7 +538,7 @@ namespace Torritix.Joplin.Main
                 {
                 }
                 // Exit code 0 counts as success for every stage.
-                if (myProcess.ExitCode != 0)
+                if ((myProcess == null) || (myProcess.ExitCode != 0))
                 {
                     MessageBox.Show("Create package failed.", "Error Occured", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     try
@@ -858,6 +858,8 @@ namespace Torritix.Joplin.Main
                         }
                     }
                 }
+                // Restores the directory captured on entry.
+                Directory.SetCurrentDirectory(currentDir);
             }
             else if ((this.m_PageM.PageTo.ToLower() == "get") || (this.m_PageM.PageTo.ToLower() == "set"))
             {
@@ -877,7 +879,7 @@ namespace Torritix.Joplin.Main
                 catch
                 {
                 }
-                if (myProcess.ExitCode != 0)
+                if ((myProcess == null) || (myProcess.ExitCode != 0))
                 {
                     MessageBox.Show("Create package failed.", "Error Occured", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     try
@@ -1014,15 +1016,16 @@ namespace Torritix.Joplin.Main
         /// </summary>
         private void ChangeValue(string file, string oldVal, string newVal)
         {
-            // Read as ASCII, so any byte above 0x7F becomes '?' in the content that is written
-            // back.
-            StreamReader reader = new StreamReader(File.OpenRead(file), Encoding.ASCII);
+            // The encoding is taken from the byte order mark (UTF-8 without one) and written back
+            // the same, so no character is lost.
+            StreamReader reader = new StreamReader(File.OpenRead(file), new UTF8Encoding(false), true);
             reader.BaseStream.Seek(0L, SeekOrigin.Begin);
             string content = reader.ReadToEnd().Replace(oldVal, newVal);
+            Encoding encoding = reader.CurrentEncoding;
             // The reader must be closed first. File.OpenRead lets others only read, so opening the
             // same file for writing while it is open would fail.
             reader.Close();
-            StreamWriter sr = new StreamWriter(file);
+            StreamWriter sr = new StreamWriter(file, false, encoding);
             sr.Write(content);
             sr.Close();
         }

@@ -251,7 +251,7 @@ namespace Torritix.Joplin.MshtmlManager
 					string [] pa = m_PackagePath.Split(new char[]{'\\', '/'});
 					if(pa.Length > 0)
 					{
-						m_CommandXml = m_PackagePath.Substring(0, m_PackagePath.IndexOf(pa[pa.GetUpperBound(0)])) + m_CommandXmlName;
+						m_CommandXml = m_PackagePath.Substring(0, m_PackagePath.LastIndexOf(pa[pa.GetUpperBound(0)])) + m_CommandXmlName;
 						retVal = true;
 					}
 				}
@@ -349,7 +349,7 @@ namespace Torritix.Joplin.MshtmlManager
 		/// </summary>
 		/// <param name="val">Input string to encrypt</param>
 		/// <param name="Reg">RegistryM class</param>
-		/// <returns>The encrypted string, or the original string if encryption failed.</returns>
+		/// <returns>The encrypted string; when encryption failed an exception is thrown, so the text never goes out in clear.</returns>
 		private string encrypt(string val, RegistryM Reg)
 		{
 			Process proc = null;
@@ -374,7 +374,7 @@ namespace Torritix.Joplin.MshtmlManager
 				// do nothing
 			}
 
-			if(proc.ExitCode == 0)
+			if(proc != null && proc.ExitCode == 0)
 			{
 				try
 				{
@@ -386,6 +386,9 @@ namespace Torritix.Joplin.MshtmlManager
 					// delete file after use
 					try{File.Delete(Reg.WorkingDir+"bin/cpr.dccu");}
 					catch{}
+
+					// return encrypted text
+					return val;
 				}
 				catch
 				{
@@ -393,8 +396,8 @@ namespace Torritix.Joplin.MshtmlManager
 				}
 			}
 
-			// return encrypted text or the same text
-			return val;
+			// the encryptor could not be started, failed or left no output
+			throw new ApplicationException("Encryption failed.");
 		}
 
 
@@ -1039,7 +1042,10 @@ namespace Torritix.Joplin.MshtmlManager
 						m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_BDevStatusName));
 						m_SelectElem = (mshtml.IHTMLSelectElement) (m_ElemColl.item(m_BDevStatusName,0));
 
-						m_SelectElem.selectedIndex = Convert.ToInt32(DB.Select("bootdevice", "0", "status"));
+						if(DB.Select("bootdevice", "0", "status").ToLower() != m_SetNotSettable.ToLower())
+						{
+							m_SelectElem.selectedIndex = Convert.ToInt32(DB.Select("bootdevice", "0", "status"));
+						}
 
 						// enable the dropdown depending on the isChecked state
 						m_SelectElem.disabled = !isChecked;
@@ -1452,7 +1458,10 @@ namespace Torritix.Joplin.MshtmlManager
 							m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_BDevStatusName));
 							m_SelectElem = (mshtml.IHTMLSelectElement) (m_ElemColl.item(m_BDevStatusName,0));
 
-							m_SelectElem.selectedIndex = Convert.ToInt32(status);
+							if(status.ToLower()!=m_SetNotSettable.ToLower())
+							{
+								m_SelectElem.selectedIndex = Convert.ToInt32(status);
+							}
 
 
 							// populate the priority
@@ -1816,12 +1825,16 @@ namespace Torritix.Joplin.MshtmlManager
 							}
 							else
 							{
+								CloseOutXml();
 								return "";
 							}
 						}
 						catch
 						{
-							// do nothing
+							// a command file that stops part way is not handed on
+							CloseOutXml();
+							MessageBox.Show("Create package failed.", "Error Occured", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+							return "";
 						}
 					}
 					break;
@@ -1914,8 +1927,8 @@ namespace Torritix.Joplin.MshtmlManager
 					break;
 			}// end switch
 			
-			CloseOutXml();
-			return m_CommandXml;
+			// only a command file opened and closed by this call is handed on
+			return CloseOutXml() ? m_CommandXml : "";
 		}
 
 
