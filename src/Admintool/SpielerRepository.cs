@@ -76,14 +76,18 @@ namespace Admintool
 
         public void SaveChanges()
         {
-            // When this fails, the rejected changes stay tracked in the context and go out again
-            // with the next save.
             try
             {
                 _context.SaveChanges();
             }
             catch (DbUpdateException ex)
             {
+                // Die abgelehnten Änderungen werden verworfen, sonst gingen sie mit dem nächsten
+                // Speichern (auch beim Löschen) erneut hinaus.
+                foreach (var entry in ex.Entries)
+                {
+                    entry.Reload();
+                }
                 if (ex.InnerException is SqliteException sqliteEx)
                 {
                     // 19 is SQLite's general constraint code, so NOT NULL and foreign key
@@ -96,11 +100,13 @@ namespace Admintool
                     else
                     {
                         Console.WriteLine("SQLite Fehler: " + sqliteEx.Message);
+                        MessageBox.Show("SQLite Fehler: " + sqliteEx.Message + "\nDie Änderungen werden nicht gespeichert");
                     }
                 }
                 else
                 {
                     Console.WriteLine("DbUpdateException: " + ex.Message);
+                    MessageBox.Show("DbUpdateException: " + ex.Message + "\nDie Änderungen werden nicht gespeichert");
                 }
             }
         }
