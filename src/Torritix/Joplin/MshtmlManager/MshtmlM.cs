@@ -433,7 +433,7 @@ namespace Torritix.Joplin.MshtmlManager
 						isChecked = (m_InputElem.@checked.ToString().ToLower()=="false")?"0":"1";
 						
 						// populate 0XFE and 0XFF
-						if(x.ToString() == "48")
+						if(x.ToString() == Constants.Constants.BOOT_DEVICE_ID)
 						{
 							if(File.Exists(XM.XmlFile))
 							{
@@ -473,7 +473,7 @@ namespace Torritix.Joplin.MshtmlManager
 								}
 							}
 						}// end if x == 48
-						else if(x.ToString() == "49")
+						else if(x.ToString() == Constants.Constants.BOOT_HDD_ID)
 						{
 							if(File.Exists(XM.XmlFile))
 							{
@@ -578,7 +578,7 @@ namespace Torritix.Joplin.MshtmlManager
 						isChecked = (m_InputElem.@checked.ToString().ToLower()=="false")?"0":"1";
 
 						// populate 0XFE and 0XFF
-						if(x.ToString() == "48")
+						if(x.ToString() == Constants.Constants.BOOT_DEVICE_ID)
 						{
 							if(XM.XmlFile != "")
 							{
@@ -618,7 +618,7 @@ namespace Torritix.Joplin.MshtmlManager
 								}
 							}
 						}// end if x == 48
-						else if(x.ToString() == "49")
+						else if(x.ToString() == Constants.Constants.BOOT_HDD_ID)
 						{
 							if(XM.XmlFile != "")
 							{
@@ -808,7 +808,7 @@ namespace Torritix.Joplin.MshtmlManager
 					isChecked = m_InputElem.@checked;
 
 					// populate boot device and hdd
-					if(x.ToString() == "48")
+					if(x.ToString() == Constants.Constants.BOOT_DEVICE_ID)
 					{
 						int indx = 0;
 						string indxStr = "";
@@ -877,7 +877,7 @@ namespace Torritix.Joplin.MshtmlManager
 							m_Elem.innerText = DB.Select("bootdevice", "0", "outcome");
 						}
 					}
-					else if(x.ToString() == "49")
+					else if(x.ToString() == Constants.Constants.BOOT_HDD_ID)
 					{
 						int indx = 0;
 						string indxStr = "";
@@ -997,7 +997,7 @@ namespace Torritix.Joplin.MshtmlManager
 					isChecked = m_InputElem.@checked;
 
 					// populate boot device and hdd
-					if(x.ToString() == "48")
+					if(x.ToString() == Constants.Constants.BOOT_DEVICE_ID)
 					{
 						int indx = 0;
 						string indxStr = "";
@@ -1089,7 +1089,7 @@ namespace Torritix.Joplin.MshtmlManager
 							m_Elem.innerText = DB.Select("bootdevice", "0", "outcome");
 						}
 					}
-					else if(x.ToString() == "49")
+					else if(x.ToString() == Constants.Constants.BOOT_HDD_ID)
 					{
 						int indx = 0;
 						string indxStr = "";
@@ -1216,7 +1216,7 @@ namespace Torritix.Joplin.MshtmlManager
 								}
 
 								// put the autopopulate button when name equals Settings Tag
-								if(x.ToString() == "35" && DB.Select("set", x.ToString(), "value") != m_SetNotSettable)
+								if(x.ToString() == Constants.Constants.SERVICE_TAG_ID && DB.Select("set", x.ToString(), "value") != m_SetNotSettable)
 								{
 									m_Elem2 = (mshtml.IHTMLElement) m_FrameDoc3.getElementById(m_NameId+x.ToString());
 									m_Elem2.innerHTML += m_AutoPopulate;
@@ -1628,12 +1628,12 @@ namespace Torritix.Joplin.MshtmlManager
 							{
 								if((DB.Select("set", indx.ToString(), "ischecked")=="1" ? 1 : 0)==1)
 								{
-									if(indx > Convert.ToInt32("48"))
+									if(indx > Convert.ToInt32(Constants.Constants.BOOT_DEVICE_ID))
 									{
 										isBootDevice = false;
 									}
 
-									if(indx > Convert.ToInt32("49"))
+									if(indx > Convert.ToInt32(Constants.Constants.BOOT_HDD_ID))
 									{
 										isBootHdd = false;
 									}

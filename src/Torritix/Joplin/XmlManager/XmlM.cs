@@ -168,7 +168,7 @@ namespace Torritix.Joplin.XmlManager
 						string id = m_DB.Select(m_GetNode, m_XReader.GetAttribute("name"), "id");
 						// For ids 48 and 49 only the checked flag is taken; value, outcome and
 						// error code are stored as empty.
-						if (id == "48" || id == "49")
+						if (id == Constants.Constants.BOOT_DEVICE_ID || id == Constants.Constants.BOOT_HDD_ID)
 						{
 							m_DB.Update(m_GetNode, m_XReader.GetAttribute("name").Trim(), id.Trim(), m_XReader.GetAttribute("name").Trim(), "", "", "", m_XReader.GetAttribute("ischecked").Trim());
 						}
@@ -177,7 +177,7 @@ namespace Torritix.Joplin.XmlManager
 							m_DB.Update(m_GetNode, m_XReader.GetAttribute("name").Trim(), id.Trim(), m_XReader.GetAttribute("name").Trim(), m_XReader.GetAttribute("value").Trim(), m_XReader.GetAttribute("outcome").Trim(), m_XReader.GetAttribute("errorcode").Trim(), m_XReader.GetAttribute("ischecked").Trim());
 							// Ids 2 and 32 are mirrored into the set table so both tables hold the
 							// same value.
-							if (id == "2" || id == "32")
+							if (id == Constants.Constants.ASSET_TAG_ID || id == Constants.Constants.PROPERTY_OWNERSHIP_TAG_ID)
 								m_DB.Update(m_SetNode, m_XReader.GetAttribute("name").Trim(), id.Trim(), m_XReader.GetAttribute("name").Trim(), m_XReader.GetAttribute("value").Trim(), m_XReader.GetAttribute("outcome").Trim(), m_XReader.GetAttribute("errorcode").Trim(), m_XReader.GetAttribute("ischecked").Trim());
 						}
 					}
