@@ -146,8 +146,6 @@ namespace Torritix.Joplin.Main
                                 this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/get.xml";
                                 this.m_MshtmlM.SaveGetPageState(this.m_DB, this.m_XmlM, true);
                             }
-                            this.m_DB.Select("get", "47", "value");
-                            this.m_DB.Select("set", "47", "value");
                             break;
 
                         case "set":
@@ -162,8 +160,6 @@ namespace Torritix.Joplin.Main
                                 this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/set.xml";
                                 this.m_MshtmlM.SaveSetPageState(this.m_DB, this.m_XmlM, true);
                             }
-                            this.m_DB.Select("get", "47", "value");
-                            this.m_DB.Select("set", "47", "value");
                             break;
 
                         case "actions":
