@@ -20,8 +20,7 @@ namespace Torritix.Joplin.Main
     public class main : Form, SHDocVw.DWebBrowserEvents
     {
         /// <summary>
-        /// The replacement pair applied to an opened XML file. The "of" branch passes the same text
-        /// as literals.
+        /// The replacement pair applied to an opened XML file.
         /// </summary>
         private const string oldVal = "ischecked=\"1\"";
         private const string newVal = "ischecked=\"0\"";
@@ -36,8 +35,7 @@ namespace Torritix.Joplin.Main
         private MenuItem menuItem3;
         private MainMenu mainMenu1;
         /// <summary>
-        /// The methods below repeat these paths and names as literals, so a change here has to be
-        /// made there as well. The paths are relative to WorkingDir.
+        /// The paths are relative to WorkingDir.
         /// </summary>
         private const string m_SetNodes2 = "root/command[@name='set']/property";
         private const string m_DefPack = "DefaultPackage";
@@ -72,11 +70,11 @@ namespace Torritix.Joplin.Main
             // The DB must be assigned before FillDB. Each FillDB loads the file in XmlFile into
             // the table whose name it is given.
             this.m_XmlM.DB = this.m_DB;
-            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/get.xml";
+            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + m_XmlGetFile;
             this.m_XmlM.FillDB("get");
-            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/set.xml";
+            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + m_XmlSetFile;
             this.m_XmlM.FillDB("set");
-            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/actions.xml";
+            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + m_XmlActionsFile;
             this.m_XmlM.FillDB("actions");
             // Cleared so no later call reads a leftover file by accident.
             this.m_XmlM.XmlFile = "";
@@ -143,7 +141,7 @@ namespace Torritix.Joplin.Main
                             }
                             else
                             {
-                                this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/get.xml";
+                                this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + m_XmlGetFile;
                                 this.m_MshtmlM.SaveGetPageState(this.m_DB, this.m_XmlM, true);
                             }
                             break;
@@ -157,13 +155,13 @@ namespace Torritix.Joplin.Main
                             }
                             else
                             {
-                                this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/set.xml";
+                                this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + m_XmlSetFile;
                                 this.m_MshtmlM.SaveSetPageState(this.m_DB, this.m_XmlM, true);
                             }
                             break;
 
                         case "actions":
-                            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/actions.xml";
+                            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + m_XmlActionsFile;
                             this.m_MshtmlM.MaxElems = this.m_DB.Count("actions");
                             this.m_MshtmlM.SaveActionsPageState(this.m_DB);
                             break;
@@ -176,7 +174,7 @@ namespace Torritix.Joplin.Main
                             {
                                 // Rewrites the chosen file on disk, turning every ischecked="1"
                                 // into ischecked="0" before it is read back.
-                                this.ChangeValue(this.m_PageM.OpenXmlResult, "ischecked=\"1\"", "ischecked=\"0\"");
+                                this.ChangeValue(this.m_PageM.OpenXmlResult, oldVal, newVal);
                                 // The default get and set tables must be rebuilt before UpdateDB,
                                 // so the opened file is applied to fresh defaults rather than to
                                 // earlier edits.
@@ -201,7 +199,7 @@ namespace Torritix.Joplin.Main
                                     this.m_MshtmlM.MaxElems = (this.m_DB.Count("get") + this.m_DB.Count("boothdd")) + this.m_DB.Count("bootdevice");
                                     if (this.m_PageM.OpenXmlResult == "")
                                     {
-                                        this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/get.xml";
+                                        this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + m_XmlGetFile;
                                         this.m_MshtmlM.SaveGetPageState(this.m_DB, this.m_XmlM, true);
                                     }
                                     else
@@ -215,7 +213,7 @@ namespace Torritix.Joplin.Main
                                     this.m_MshtmlM.MaxElems = (this.m_DB.Count("set") + this.m_DB.Count("boothdd")) + this.m_DB.Count("bootdevice");
                                     if (this.m_PageM.OpenXmlResult == "")
                                     {
-                                        this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/set.xml";
+                                        this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + m_XmlSetFile;
                                         this.m_MshtmlM.SaveSetPageState(this.m_DB, this.m_XmlM, true);
                                     }
                                     else
@@ -226,7 +224,7 @@ namespace Torritix.Joplin.Main
                                     break;
 
                                 case "actions":
-                                    this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/actions.xml";
+                                    this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + m_XmlActionsFile;
                                     this.m_MshtmlM.MaxElems = this.m_DB.Count("actions");
                                     this.m_MshtmlM.SaveActionsPageState(this.m_DB);
                                     break;
@@ -301,10 +299,10 @@ namespace Torritix.Joplin.Main
         private void RebuildDB()
         {
             this.m_DB.Drop("get");
-            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/get.xml";
+            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + m_XmlGetFile;
             this.m_XmlM.FillDB("get");
             this.m_DB.Drop("set");
-            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/set.xml";
+            this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + m_XmlSetFile;
             this.m_XmlM.FillDB("set");
         }
 
@@ -317,7 +315,7 @@ namespace Torritix.Joplin.Main
             try
             {
                 // set.xml is the file used here for every target page, get included.
-                this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + @"ui/xmls/set.xml";
+                this.m_XmlM.XmlFile = this.m_RegistryM.WorkingDir + m_XmlSetFile;
                 switch (this.m_PageM.PageTo.ToLower())
                 {
                     case "get":
@@ -436,7 +434,7 @@ namespace Torritix.Joplin.Main
             try
             {
                 object Flags = null;
-                string URL = this.m_RegistryM.WorkingDir + @"ui/index.htm";
+                string URL = this.m_RegistryM.WorkingDir + m_StartUpPage;
                 this.axWebBrowser1.Navigate(URL, ref Flags, ref Flags, ref Flags, ref Flags);
             }
             catch
@@ -455,7 +453,7 @@ namespace Torritix.Joplin.Main
             this.saveFileDialog1.Title = "Save package output file...";
             this.saveFileDialog1.InitialDirectory = this.m_RegistryM.WorkingDir + @"client/packages/";
             this.saveFileDialog1.Filter = "EXE Files (*.exe)|*.exe";
-            this.saveFileDialog1.FileName = "DefaultPackage" + this.m_RegistryM.FileCounter;
+            this.saveFileDialog1.FileName = m_DefPack + this.m_RegistryM.FileCounter;
             // ValidateNames and CheckPathExists are option flags that default to true. Unless they
             // are switched off, only the dialog result decides.
             if ((DialogResult.OK == this.saveFileDialog1.ShowDialog()) && (this.saveFileDialog1.ValidateNames && this.saveFileDialog1.CheckPathExists))
@@ -515,7 +513,7 @@ namespace Torritix.Joplin.Main
             currentDir = Directory.GetCurrentDirectory();
             if (this.m_PageM.PageTo.ToLower() == "actions")
             {
-                processPath = this.m_RegistryM.WorkingDir + @"client/bin/update.exe";
+                processPath = this.m_RegistryM.WorkingDir + @"client/bin/" + m_UpdateEXE;
                 processArgs = "-x \"" + this.m_PageM.CommandXml + "\"";
                 // Process.Start with no explicit working directory inherits the current one, so
                 // update.exe runs in client\bin.
@@ -540,7 +538,7 @@ namespace Torritix.Joplin.Main
                     try
                     {
                         File.Delete(this.m_PageM.CommandXml);
-                        File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
+                        File.Delete(this.m_RegistryM.WorkingDir + m_ActionsTxtFile);
                     }
                     catch
                     {
@@ -575,7 +573,7 @@ namespace Torritix.Joplin.Main
                             try
                             {
                                 File.Delete(this.m_PageM.CommandXml);
-                                File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
+                                File.Delete(this.m_RegistryM.WorkingDir + m_ActionsTxtFile);
                             }
                             catch
                             {
@@ -601,7 +599,7 @@ namespace Torritix.Joplin.Main
                                 try
                                 {
                                     File.Delete(this.m_PageM.CommandXml);
-                                    File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
+                                    File.Delete(this.m_RegistryM.WorkingDir + m_ActionsTxtFile);
                                 }
                                 catch
                                 {
@@ -609,7 +607,7 @@ namespace Torritix.Joplin.Main
                             }
                             else
                             {
-                                processArgs = "-a \"" + this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt" + "\"";
+                                processArgs = "-a \"" + this.m_RegistryM.WorkingDir + m_ActionsTxtFile + "\"";
                                 try
                                 {
                                     myProcess = Process.Start(processPath, processArgs);
@@ -627,7 +625,7 @@ namespace Torritix.Joplin.Main
                                     try
                                     {
                                         File.Delete(this.m_PageM.CommandXml);
-                                        File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
+                                        File.Delete(this.m_RegistryM.WorkingDir + m_ActionsTxtFile);
                                     }
                                     catch
                                     {
@@ -642,7 +640,7 @@ namespace Torritix.Joplin.Main
                                         // file.
                                         File.Copy(this.m_RegistryM.WorkingDir + @"client/bin/setup.exe", this.m_PageM.PackageFile, true);
                                         File.Delete(this.m_PageM.CommandXml);
-                                        File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
+                                        File.Delete(this.m_RegistryM.WorkingDir + m_ActionsTxtFile);
                                         if (fn != "")
                                         {
                                             File.Delete(this.m_RegistryM.WorkingDir + @"client/packages/" + fn);
@@ -679,7 +677,7 @@ namespace Torritix.Joplin.Main
                             try
                             {
                                 File.Delete(this.m_PageM.CommandXml);
-                                File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
+                                File.Delete(this.m_RegistryM.WorkingDir + m_ActionsTxtFile);
                             }
                             catch
                             {
@@ -705,7 +703,7 @@ namespace Torritix.Joplin.Main
                                 try
                                 {
                                     File.Delete(this.m_PageM.CommandXml);
-                                    File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
+                                    File.Delete(this.m_RegistryM.WorkingDir + m_ActionsTxtFile);
                                 }
                                 catch
                                 {
@@ -713,7 +711,7 @@ namespace Torritix.Joplin.Main
                             }
                             else
                             {
-                                processArgs = "-a \"" + this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt" + "\"";
+                                processArgs = "-a \"" + this.m_RegistryM.WorkingDir + m_ActionsTxtFile + "\"";
                                 try
                                 {
                                     myProcess = Process.Start(processPath, processArgs);
@@ -731,7 +729,7 @@ namespace Torritix.Joplin.Main
                                     try
                                     {
                                         File.Delete(this.m_PageM.CommandXml);
-                                        File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
+                                        File.Delete(this.m_RegistryM.WorkingDir + m_ActionsTxtFile);
                                     }
                                     catch
                                     {
@@ -744,7 +742,7 @@ namespace Torritix.Joplin.Main
                                     {
                                         File.Copy(this.m_RegistryM.WorkingDir + @"client/bin/setup.exe", this.m_PageM.PackageFile, true);
                                         File.Delete(this.m_PageM.CommandXml);
-                                        File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
+                                        File.Delete(this.m_RegistryM.WorkingDir + m_ActionsTxtFile);
                                         if (fn != "")
                                         {
                                             File.Delete(this.m_RegistryM.WorkingDir + @"client/packages/" + fn);
@@ -780,7 +778,7 @@ namespace Torritix.Joplin.Main
                         try
                         {
                             File.Delete(this.m_PageM.CommandXml);
-                            File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
+                            File.Delete(this.m_RegistryM.WorkingDir + m_ActionsTxtFile);
                         }
                         catch
                         {
@@ -806,7 +804,7 @@ namespace Torritix.Joplin.Main
                             try
                             {
                                 File.Delete(this.m_PageM.CommandXml);
-                                File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
+                                File.Delete(this.m_RegistryM.WorkingDir + m_ActionsTxtFile);
                             }
                             catch
                             {
@@ -814,7 +812,7 @@ namespace Torritix.Joplin.Main
                         }
                         else
                         {
-                            processArgs = "-a \"" + this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt" + "\"";
+                            processArgs = "-a \"" + this.m_RegistryM.WorkingDir + m_ActionsTxtFile + "\"";
                             try
                             {
                                 myProcess = Process.Start(processPath, processArgs);
@@ -832,7 +830,7 @@ namespace Torritix.Joplin.Main
                                 try
                                 {
                                     File.Delete(this.m_PageM.CommandXml);
-                                    File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
+                                    File.Delete(this.m_RegistryM.WorkingDir + m_ActionsTxtFile);
                                 }
                                 catch
                                 {
@@ -844,7 +842,7 @@ namespace Torritix.Joplin.Main
                                 {
                                     File.Copy(this.m_RegistryM.WorkingDir + @"client/bin/setup.exe", this.m_PageM.PackageFile, true);
                                     File.Delete(this.m_PageM.CommandXml);
-                                    File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
+                                    File.Delete(this.m_RegistryM.WorkingDir + m_ActionsTxtFile);
                                 }
                                 catch
                                 {
@@ -862,7 +860,7 @@ namespace Torritix.Joplin.Main
                 // The get and set packages run the same four stages with the default fe.exe and
                 // fh.hdr.
                 Directory.SetCurrentDirectory(this.m_RegistryM.WorkingDir + @"client/bin");
-                processPath = this.m_RegistryM.WorkingDir + @"client/bin/update.exe";
+                processPath = this.m_RegistryM.WorkingDir + @"client/bin/" + m_UpdateEXE;
                 processArgs = "-x \"" + this.m_PageM.CommandXml + "\"";
                 try
                 {
@@ -881,7 +879,7 @@ namespace Torritix.Joplin.Main
                     try
                     {
                         File.Delete(this.m_PageM.CommandXml);
-                        File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
+                        File.Delete(this.m_RegistryM.WorkingDir + m_ActionsTxtFile);
                     }
                     catch
                     {
@@ -907,7 +905,7 @@ namespace Torritix.Joplin.Main
                         try
                         {
                             File.Delete(this.m_PageM.CommandXml);
-                            File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
+                            File.Delete(this.m_RegistryM.WorkingDir + m_ActionsTxtFile);
                         }
                         catch
                         {
@@ -933,7 +931,7 @@ namespace Torritix.Joplin.Main
                             try
                             {
                                 File.Delete(this.m_PageM.CommandXml);
-                                File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
+                                File.Delete(this.m_RegistryM.WorkingDir + m_ActionsTxtFile);
                             }
                             catch
                             {
@@ -941,7 +939,7 @@ namespace Torritix.Joplin.Main
                         }
                         else
                         {
-                            processArgs = "-a \"" + this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt" + "\"";
+                            processArgs = "-a \"" + this.m_RegistryM.WorkingDir + m_ActionsTxtFile + "\"";
                             try
                             {
                                 myProcess = Process.Start(processPath, processArgs);
@@ -959,7 +957,7 @@ namespace Torritix.Joplin.Main
                                 try
                                 {
                                     File.Delete(this.m_PageM.CommandXml);
-                                    File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
+                                    File.Delete(this.m_RegistryM.WorkingDir + m_ActionsTxtFile);
                                 }
                                 catch
                                 {
@@ -971,7 +969,7 @@ namespace Torritix.Joplin.Main
                                 {
                                     File.Copy(this.m_RegistryM.WorkingDir + @"client/bin/setup.exe", this.m_PageM.PackageFile, true);
                                     File.Delete(this.m_PageM.CommandXml);
-                                    File.Delete(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt");
+                                    File.Delete(this.m_RegistryM.WorkingDir + m_ActionsTxtFile);
                                 }
                                 catch
                                 {
@@ -993,7 +991,7 @@ namespace Torritix.Joplin.Main
         /// </summary>
         private void CreateActionTxt()
         {
-            using (StreamWriter f = new StreamWriter(this.m_RegistryM.WorkingDir + @"ui/xmls/actions.txt"))
+            using (StreamWriter f = new StreamWriter(this.m_RegistryM.WorkingDir + m_ActionsTxtFile))
             {
                 if (-1 < this.m_PageM.PageTo.ToLower().IndexOf("actions"))
                 {
