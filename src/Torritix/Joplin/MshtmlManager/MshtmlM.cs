@@ -428,9 +428,9 @@ namespace Torritix.Joplin.MshtmlManager
 					try
 					{
 						// grab the attributes from the HTML element
-						m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_ChkBoxName+x.ToString()));
+						m_ElemColl = m_FrameDoc3.getElementsByName(m_ChkBoxName+x.ToString());
 						m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_ChkBoxName+x.ToString(),0));
-						isChecked = (m_InputElem.@checked.ToString().ToLower()=="false")?"0":"1";
+						isChecked = m_InputElem.@checked?"1":"0";
 						
 						// populate 0XFE and 0XFF
 						if(x.ToString() == Constants.Constants.BOOT_DEVICE_ID)
@@ -573,9 +573,9 @@ namespace Torritix.Joplin.MshtmlManager
 					try
 					{	
 						// grab the attributes from the HTML element
-						m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_ChkBoxName+x.ToString()));
+						m_ElemColl = m_FrameDoc3.getElementsByName(m_ChkBoxName+x.ToString());
 						m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_ChkBoxName+x.ToString(),0));
-						isChecked = (m_InputElem.@checked.ToString().ToLower()=="false")?"0":"1";
+						isChecked = m_InputElem.@checked?"1":"0";
 
 						// populate 0XFE and 0XFF
 						if(x.ToString() == Constants.Constants.BOOT_DEVICE_ID)
@@ -669,16 +669,16 @@ namespace Torritix.Joplin.MshtmlManager
 							try
 							{
 								// try dropdown
-								m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_DropDownName+x.ToString()));
+								m_ElemColl = m_FrameDoc3.getElementsByName(m_DropDownName+x.ToString());
 								m_SelectElem = (mshtml.IHTMLSelectElement) (m_ElemColl.item(m_DropDownName+x.ToString(),0));
-								val = GetEnum(m_SelectElem.value.ToString().Trim());
+								val = GetEnum(m_SelectElem.value.Trim());
 							}
 							catch
 							{
 								try
 								{
 									// try textarea
-									m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_TextAreaName+x.ToString()));
+									m_ElemColl = m_FrameDoc3.getElementsByName(m_TextAreaName+x.ToString());
 									m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_TextAreaName+x.ToString(),0));
 									val = m_InputElem.value.ToString();
 								}
@@ -746,9 +746,9 @@ namespace Torritix.Joplin.MshtmlManager
 					try
 					{
 						// grab the attributes from the HTML element
-						m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_NameNameId+x.ToString()));
+						m_ElemColl = m_FrameDoc3.getElementsByName(m_NameNameId+x.ToString());
 						m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_NameNameId+x.ToString(),0));
-						isChecked = (m_InputElem.@checked.ToString().ToLower()=="false")?"0":"1";
+						isChecked = m_InputElem.@checked?"1":"0";
 						
 						// get name from the input text
 						m_Elem = m_FrameDoc3.getElementById(m_NameId+x.ToString());
@@ -757,7 +757,7 @@ namespace Torritix.Joplin.MshtmlManager
 						// get value from input textbox
 						if(x==m_IndexOfFEH)
 						{
-							m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_TextAreaNameId+x.ToString()));
+							m_ElemColl = m_FrameDoc3.getElementsByName(m_TextAreaNameId+x.ToString());
 							m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_TextAreaNameId+x.ToString(),0));
 							val = m_InputElem.value.ToString();
 						}
@@ -801,10 +801,10 @@ namespace Torritix.Joplin.MshtmlManager
 			{
 				try
 				{
-					m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_ChkBoxName+x.ToString()));
+					m_ElemColl = m_FrameDoc3.getElementsByName(m_ChkBoxName+x.ToString());
 					m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_ChkBoxName+x.ToString(),0));
 
-					m_InputElem.@checked = (DB.Select("get", x.ToString(), "ischecked")=="1")?true:false;
+					m_InputElem.@checked = DB.Select("get", x.ToString(), "ischecked")=="1";
 					isChecked = m_InputElem.@checked;
 
 					// populate boot device and hdd
@@ -814,7 +814,7 @@ namespace Torritix.Joplin.MshtmlManager
 						string indxStr = "";
 
 						//remove the existing options
-						m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_BDevDeviceName));
+						m_ElemColl = m_FrameDoc3.getElementsByName(m_BDevDeviceName);
 						m_SelectElem = (mshtml.IHTMLSelectElement) (m_ElemColl.item(m_BDevDeviceName,0));
 
 						indx = m_SelectElem.length - 1;
@@ -850,7 +850,7 @@ namespace Torritix.Joplin.MshtmlManager
 						m_SelectElem.disabled = !isChecked;
 
 						// populate and display the possibly select values of the status dropdown in hex and the selection described in alpha
-						m_Elem = (mshtml.IHTMLElement) m_FrameDoc3.getElementById(m_BDevStatusId);
+						m_Elem = m_FrameDoc3.getElementById(m_BDevStatusId);
 						if(DB.Select("bootdevice", "0", "status").ToLower() != m_SetNotSettable.ToLower())
 						{
 							string dispVal = DB.Select("bootdevice", "0", "status");
@@ -859,14 +859,14 @@ namespace Torritix.Joplin.MshtmlManager
 
 
 						// populate and display the priority
-						m_Elem = (mshtml.IHTMLElement) m_FrameDoc3.getElementById(m_BDevPriorityId);
+						m_Elem = m_FrameDoc3.getElementById(m_BDevPriorityId);
 						if(DB.Select("bootdevice", "0", "priority").ToLower() != m_SetNotSettable.ToLower())
 						{
 							m_Elem.innerText = DB.Select("bootdevice", "0", "priority");
 						}
 
 						// populate the result according to the returned value
-						m_Elem = (mshtml.IHTMLElement) m_FrameDoc3.getElementById(m_BDevOutcomeId);
+						m_Elem = m_FrameDoc3.getElementById(m_BDevOutcomeId);
 						string procRes = ProcessOutcome(DB.Select("bootdevice", "0", "outcome"), DB.Select("bootdevice", "0", "errorcode"));
 						if(procRes != "")
 						{
@@ -883,7 +883,7 @@ namespace Torritix.Joplin.MshtmlManager
 						string indxStr = "";
 
 						//remove the existing options
-						m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_BHddDeviceName));
+						m_ElemColl = m_FrameDoc3.getElementsByName(m_BHddDeviceName);
 						m_SelectElem = (mshtml.IHTMLSelectElement) (m_ElemColl.item(m_BHddDeviceName,0));
 
 						indx = m_SelectElem.length - 1;
@@ -919,14 +919,14 @@ namespace Torritix.Joplin.MshtmlManager
 						m_SelectElem.disabled = !isChecked;
 
 						// populate and display the priority
-						m_Elem = (mshtml.IHTMLElement) m_FrameDoc3.getElementById(m_BHddPriorityId);
+						m_Elem = m_FrameDoc3.getElementById(m_BHddPriorityId);
 						if(DB.Select("boothdd", "0", "priority").ToLower() != m_SetNotSettable.ToLower())
 						{
 							m_Elem.innerText = DB.Select("boothdd", "0", "priority");
 						}
 
 						// populate the result according to the returned value
-						m_Elem = (mshtml.IHTMLElement) m_FrameDoc3.getElementById(m_BHddOutcomeId);
+						m_Elem = m_FrameDoc3.getElementById(m_BHddOutcomeId);
 						string procRes = ProcessOutcome(DB.Select("boothdd", "0", "outcome"), DB.Select("boothdd", "0", "errorcode"));
 						if(procRes != "")
 						{
@@ -940,12 +940,12 @@ namespace Torritix.Joplin.MshtmlManager
 					else
 					{
 						// populate value
-						m_Elem = (mshtml.IHTMLElement) m_FrameDoc3.getElementById(m_ValueId+x.ToString());
+						m_Elem = m_FrameDoc3.getElementById(m_ValueId+x.ToString());
 						string temp = MapGetValue(DB.Select("get", x.ToString(), "value"), DB.Select("get", x.ToString(), "name"), XM);
 						m_Elem.innerText = (temp != "")?temp:DB.Select("get", x.ToString(), "value").Trim();
 
 						// populate and format the result according to the returned value
-						m_Elem = (mshtml.IHTMLElement) m_FrameDoc3.getElementById(m_OutcomeId+x.ToString());
+						m_Elem = m_FrameDoc3.getElementById(m_OutcomeId+x.ToString());
 						string procRes = ProcessOutcome(DB.Select("get", x.ToString(), "outcome"), DB.Select("get", x.ToString(), "errorcode"));
 						if(procRes != "")
 						{
@@ -990,10 +990,10 @@ namespace Torritix.Joplin.MshtmlManager
 			{
 				try
 				{
-					m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_ChkBoxName+x.ToString()));
+					m_ElemColl = m_FrameDoc3.getElementsByName(m_ChkBoxName+x.ToString());
 					m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_ChkBoxName+x.ToString(),0));
 					
-					m_InputElem.@checked = (DB.Select("set", x.ToString(), "ischecked")=="1")?true:false;
+					m_InputElem.@checked = DB.Select("set", x.ToString(), "ischecked")=="1";
 					isChecked = m_InputElem.@checked;
 
 					// populate boot device and hdd
@@ -1003,7 +1003,7 @@ namespace Torritix.Joplin.MshtmlManager
 						string indxStr = "";
 						
 						//remove the existing options
-						m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_BDevDeviceName));
+						m_ElemColl = m_FrameDoc3.getElementsByName(m_BDevDeviceName);
 						m_SelectElem = (mshtml.IHTMLSelectElement) (m_ElemColl.item(m_BDevDeviceName,0));
 
 						indx = m_SelectElem.length - 1;
@@ -1039,7 +1039,7 @@ namespace Torritix.Joplin.MshtmlManager
 						m_SelectElem.disabled = !isChecked;
 
 						// select device status
-						m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_BDevStatusName));
+						m_ElemColl = m_FrameDoc3.getElementsByName(m_BDevStatusName);
 						m_SelectElem = (mshtml.IHTMLSelectElement) (m_ElemColl.item(m_BDevStatusName,0));
 
 						if(DB.Select("bootdevice", "0", "status").ToLower() != m_SetNotSettable.ToLower())
@@ -1052,7 +1052,7 @@ namespace Torritix.Joplin.MshtmlManager
 
 
 						// populate the priority
-						m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_BDevPriorityName));
+						m_ElemColl = m_FrameDoc3.getElementsByName(m_BDevPriorityName);
 						m_SelectElem = (mshtml.IHTMLSelectElement) (m_ElemColl.item(m_BDevPriorityName,0));
 					
 						//remove existing options
@@ -1078,7 +1078,7 @@ namespace Torritix.Joplin.MshtmlManager
 						m_SelectElem.disabled = !isChecked;
 
 						// populate the result according to the returned value
-						m_Elem = (mshtml.IHTMLElement) m_FrameDoc3.getElementById(m_BDevOutcomeId);
+						m_Elem = m_FrameDoc3.getElementById(m_BDevOutcomeId);
 						string procRes = ProcessOutcome(DB.Select("bootdevice", "0", "outcome"), DB.Select("bootdevice", "0", "errorcode"));
 						if(procRes != "")
 						{
@@ -1095,7 +1095,7 @@ namespace Torritix.Joplin.MshtmlManager
 						string indxStr = "";
 
 						//remove the existing options
-						m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_BHddDeviceName));
+						m_ElemColl = m_FrameDoc3.getElementsByName(m_BHddDeviceName);
 						m_SelectElem = (mshtml.IHTMLSelectElement) (m_ElemColl.item(m_BHddDeviceName,0));
 
 						indx = m_SelectElem.length - 1;
@@ -1131,7 +1131,7 @@ namespace Torritix.Joplin.MshtmlManager
 						m_SelectElem.disabled = !isChecked;
 
 						// populate the boothdd priority
-						m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_BHddPriorityName));
+						m_ElemColl = m_FrameDoc3.getElementsByName(m_BHddPriorityName);
 						m_SelectElem = (mshtml.IHTMLSelectElement) (m_ElemColl.item(m_BHddPriorityName,0));
 					
 						//remove existing options
@@ -1165,7 +1165,7 @@ namespace Torritix.Joplin.MshtmlManager
 						m_SelectElem.disabled = !isChecked;
 
 						// populate the result according to the returned value
-						m_Elem = (mshtml.IHTMLElement) m_FrameDoc3.getElementById(m_BHddOutcomeId);
+						m_Elem = m_FrameDoc3.getElementById(m_BHddOutcomeId);
 						string procRes = ProcessOutcome(DB.Select("boothdd", "0", "outcome"), DB.Select("boothdd", "0", "errorcode"));
 						if(procRes != "")
 						{
@@ -1181,7 +1181,7 @@ namespace Torritix.Joplin.MshtmlManager
 						try
 						{
 							// get name from the input text
-							m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_DropDownName+x.ToString()));
+							m_ElemColl = m_FrameDoc3.getElementsByName(m_DropDownName+x.ToString());
 							m_SelectElem = (mshtml.IHTMLSelectElement) (m_ElemColl.item(m_DropDownName+x.ToString(),0));
 
 							int indxVal = MapGetIndex(DB.Select("set", x.ToString(), "value"), DB.Select("set", x.ToString(), "name"), XM);
@@ -1194,7 +1194,7 @@ namespace Torritix.Joplin.MshtmlManager
 							// maybe this is the autotag 0074h?
 							try
 							{
-								m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_TextAreaName+x.ToString()));
+								m_ElemColl = m_FrameDoc3.getElementsByName(m_TextAreaName+x.ToString());
 								m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_TextAreaName+x.ToString(),0));
 
 								m_InputElem.value = DB.Select("set", x.ToString(), "value");
@@ -1203,7 +1203,7 @@ namespace Torritix.Joplin.MshtmlManager
 							catch
 							{
 								// populate value
-								m_Elem = (mshtml.IHTMLElement) m_FrameDoc3.getElementById(m_ValueId+x.ToString());
+								m_Elem = m_FrameDoc3.getElementById(m_ValueId+x.ToString());
 								string temp = MapGetValue(DB.Select("set", x.ToString(), "value"), DB.Select("set", x.ToString(), "name"), XM);
 
 								if(temp != "")
@@ -1218,14 +1218,14 @@ namespace Torritix.Joplin.MshtmlManager
 								// put the autopopulate button when name equals Settings Tag
 								if(x.ToString() == Constants.Constants.SERVICE_TAG_ID && DB.Select("set", x.ToString(), "value") != m_SetNotSettable)
 								{
-									m_Elem2 = (mshtml.IHTMLElement) m_FrameDoc3.getElementById(m_NameId+x.ToString());
+									m_Elem2 = m_FrameDoc3.getElementById(m_NameId+x.ToString());
 									m_Elem2.innerHTML += m_AutoPopulate;
 								}
 							}
 						}
 
 						// populate and format the result according to the returned value
-						m_Elem = (mshtml.IHTMLElement) m_FrameDoc3.getElementById(m_OutcomeId+x.ToString());
+						m_Elem = m_FrameDoc3.getElementById(m_OutcomeId+x.ToString());
 						string procRes = ProcessOutcome(DB.Select("set", x.ToString(), "outcome"), DB.Select("set", x.ToString(), "errorcode"));
 						if(procRes != "")
 						{
@@ -1266,9 +1266,9 @@ namespace Torritix.Joplin.MshtmlManager
 			{
 				try
 				{
-					m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_NameNameId+x.ToString()));
+					m_ElemColl = m_FrameDoc3.getElementsByName(m_NameNameId+x.ToString());
 					m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_NameNameId+x.ToString(),0));
-					m_InputElem.@checked = (DB.Select("actions", x.ToString(), "ischecked")=="1")?true:false;
+					m_InputElem.@checked = DB.Select("actions", x.ToString(), "ischecked")=="1";
 					isChecked = m_InputElem.@checked;
 
 					// get name from the input text
@@ -1278,7 +1278,7 @@ namespace Torritix.Joplin.MshtmlManager
 					// get value from input textbox
 					if(x==m_IndexOfFEH)
 					{
-						m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_TextAreaNameId+x.ToString()));
+						m_ElemColl = m_FrameDoc3.getElementsByName(m_TextAreaNameId+x.ToString());
 						m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_TextAreaNameId+x.ToString(),0));
 						m_InputElem.value = DB.Select("actions", x.ToString(), "value");
 
@@ -1314,7 +1314,7 @@ namespace Torritix.Joplin.MshtmlManager
 					itemCount = (DB.Count(tableType)+DB.Count("bootdevice")+DB.Count("boothdd"));
 					for(int indx = 0; indx < itemCount; indx++)
 					{
-						retVal = (retVal || (DB.Select(tableType, indx.ToString(), "ischecked") == "1")?true:false);
+						retVal = retVal || DB.Select(tableType, indx.ToString(), "ischecked") == "1";
 						
 						if(retVal)
 						{
@@ -1326,7 +1326,7 @@ namespace Torritix.Joplin.MshtmlManager
 					itemCount = DB.Count(tableType);
 					for(int indx = 0; indx < itemCount; indx++)
 					{
-						retVal = (retVal || (DB.Select(tableType, indx.ToString(), "ischecked") == "1")?true:false);
+						retVal = retVal || DB.Select(tableType, indx.ToString(), "ischecked") == "1";
 						
 						if(retVal)
 						{
@@ -1376,7 +1376,7 @@ namespace Torritix.Joplin.MshtmlManager
 					switch(PropName.ToLower())
 					{
 						case "bd":
-							m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_BDevDeviceName));
+							m_ElemColl = m_FrameDoc3.getElementsByName(m_BDevDeviceName);
 							m_SelectElem = (mshtml.IHTMLSelectElement) (m_ElemColl.item(m_BDevDeviceName,0));
 							selIndex = m_SelectElem.selectedIndex.ToString();
 
@@ -1385,7 +1385,7 @@ namespace Torritix.Joplin.MshtmlManager
 							outcome = DB.Select("bootdevice", selIndex, "outcome");
 							errorcode = DB.Select("bootdevice", selIndex, "errorcode");
 
-							m_Elem = (mshtml.IHTMLElement) m_FrameDoc3.getElementById(m_BDevStatusId);
+							m_Elem = m_FrameDoc3.getElementById(m_BDevStatusId);
 							if(status.ToLower()!=m_SetNotSettable.ToLower())
 							{
 								m_Elem.innerText=(status=="0")?"0 = Disable":"1 = Enable";
@@ -1393,14 +1393,14 @@ namespace Torritix.Joplin.MshtmlManager
 
 
 							// populate and display the priority
-							m_Elem = (mshtml.IHTMLElement) m_FrameDoc3.getElementById(m_BDevPriorityId);
+							m_Elem = m_FrameDoc3.getElementById(m_BDevPriorityId);
 							if(priority.ToLower()!=m_SetNotSettable.ToLower())
 							{
 								m_Elem.innerText = priority;
 							}
 
 							// populate the result according to the returned value
-							m_Elem = (mshtml.IHTMLElement) m_FrameDoc3.getElementById(m_BDevOutcomeId);
+							m_Elem = m_FrameDoc3.getElementById(m_BDevOutcomeId);
 							string procRes = ProcessOutcome(outcome, errorcode);
 							if(procRes != "")
 							{
@@ -1412,7 +1412,7 @@ namespace Torritix.Joplin.MshtmlManager
 							}
 							break;
 						case "bhdd":
-							m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_BHddDeviceName));
+							m_ElemColl = m_FrameDoc3.getElementsByName(m_BHddDeviceName);
 							m_SelectElem = (mshtml.IHTMLSelectElement) (m_ElemColl.item(m_BHddDeviceName,0));
 							selIndex = m_SelectElem.selectedIndex.ToString();
 
@@ -1421,14 +1421,14 @@ namespace Torritix.Joplin.MshtmlManager
 							errorcode = DB.Select("boothdd", selIndex, "errorcode");
 
 							// populate and display the priority
-							m_Elem = (mshtml.IHTMLElement) m_FrameDoc3.getElementById(m_BHddPriorityId);
+							m_Elem = m_FrameDoc3.getElementById(m_BHddPriorityId);
 							if(priority.ToLower()!=m_SetNotSettable.ToLower())
 							{
 								m_Elem.innerText = priority;
 							}
 
 							// populate the result according to the returned value
-							m_Elem = (mshtml.IHTMLElement) m_FrameDoc3.getElementById(m_BHddOutcomeId);
+							m_Elem = m_FrameDoc3.getElementById(m_BHddOutcomeId);
 							string procRes2 = ProcessOutcome(outcome, errorcode);
 							if(procRes2 != "")
 							{
@@ -1446,7 +1446,7 @@ namespace Torritix.Joplin.MshtmlManager
 					switch(PropName.ToLower())
 					{
 						case "bd":
-							m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_BDevDeviceName));
+							m_ElemColl = m_FrameDoc3.getElementsByName(m_BDevDeviceName);
 							m_SelectElem = (mshtml.IHTMLSelectElement) (m_ElemColl.item(m_BDevDeviceName,0));
 							selIndex = m_SelectElem.selectedIndex.ToString();
 
@@ -1455,7 +1455,7 @@ namespace Torritix.Joplin.MshtmlManager
 							errorcode = DB.Select("bootdevice", selIndex, "errorcode");
 
 							// select device status
-							m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_BDevStatusName));
+							m_ElemColl = m_FrameDoc3.getElementsByName(m_BDevStatusName);
 							m_SelectElem = (mshtml.IHTMLSelectElement) (m_ElemColl.item(m_BDevStatusName,0));
 
 							if(status.ToLower()!=m_SetNotSettable.ToLower())
@@ -1465,7 +1465,7 @@ namespace Torritix.Joplin.MshtmlManager
 
 
 							// populate the priority
-							m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_BDevPriorityName));
+							m_ElemColl = m_FrameDoc3.getElementsByName(m_BDevPriorityName);
 							m_SelectElem = (mshtml.IHTMLSelectElement) (m_ElemColl.item(m_BDevPriorityName,0));
 
 							// population option
@@ -1473,7 +1473,7 @@ namespace Torritix.Joplin.MshtmlManager
 
 
 							// populate the result according to the returned value
-							m_Elem = (mshtml.IHTMLElement) m_FrameDoc3.getElementById(m_BDevOutcomeId);
+							m_Elem = m_FrameDoc3.getElementById(m_BDevOutcomeId);
 							string procRes = ProcessOutcome(outcome, errorcode);
 							if(procRes != "")
 							{
@@ -1485,7 +1485,7 @@ namespace Torritix.Joplin.MshtmlManager
 							}
 							break;
 						case "bhdd":
-							m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_BHddDeviceName));
+							m_ElemColl = m_FrameDoc3.getElementsByName(m_BHddDeviceName);
 							m_SelectElem = (mshtml.IHTMLSelectElement) (m_ElemColl.item(m_BHddDeviceName,0));
 							selIndex = m_SelectElem.selectedIndex.ToString();
 
@@ -1493,14 +1493,14 @@ namespace Torritix.Joplin.MshtmlManager
 							errorcode = DB.Select("boothdd", selIndex, "errorcode");
 
 							// populate the priority
-							m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_BHddPriorityName));
+							m_ElemColl = m_FrameDoc3.getElementsByName(m_BHddPriorityName);
 							m_SelectElem = (mshtml.IHTMLSelectElement) (m_ElemColl.item(m_BHddPriorityName,0));
 
 							// populate the option
 							m_SelectElem.selectedIndex = Convert.ToInt32(selIndex);
 
 							// populate the result according to the returned value
-							m_Elem = (mshtml.IHTMLElement) m_FrameDoc3.getElementById(m_BHddOutcomeId);
+							m_Elem = m_FrameDoc3.getElementById(m_BHddOutcomeId);
 							string procRes2 = ProcessOutcome(outcome, errorcode);
 							if(procRes2 != "")
 							{
@@ -1573,7 +1573,7 @@ namespace Torritix.Joplin.MshtmlManager
 
 							for(int indx=0; indx<itemCnt; indx++)
 							{
-								if((DB.Select("get", indx.ToString(), "ischecked")=="1" ? 1 : 0)==1)
+								if(DB.Select("get", indx.ToString(), "ischecked")=="1")
 								{
 									// name
 									name = DB.Select("get", indx.ToString(), "name");
@@ -1626,7 +1626,7 @@ namespace Torritix.Joplin.MshtmlManager
 
 							for(int indx=0; indx<itemCnt; indx++)
 							{
-								if((DB.Select("set", indx.ToString(), "ischecked")=="1" ? 1 : 0)==1)
+								if(DB.Select("set", indx.ToString(), "ischecked")=="1")
 								{
 									if(indx > Convert.ToInt32(Constants.Constants.BOOT_DEVICE_ID))
 									{
@@ -1663,14 +1663,14 @@ namespace Torritix.Joplin.MshtmlManager
 										if(PageName.ToLower()=="set")
 										{
 											// device
-											m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_BDevDeviceName));
+											m_ElemColl = m_FrameDoc3.getElementsByName(m_BDevDeviceName);
 											m_SelectElem = (mshtml.IHTMLSelectElement) (m_ElemColl.item(m_BDevDeviceName,0));
 
 											name = DB.Select("bootdevice", m_SelectElem.selectedIndex.ToString(), "name");
 											index = DB.Select("bootdevice", m_SelectElem.selectedIndex.ToString(), "index");
 
 											// status
-											m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_BDevStatusName));
+											m_ElemColl = m_FrameDoc3.getElementsByName(m_BDevStatusName);
 											m_SelectElem = (mshtml.IHTMLSelectElement) (m_ElemColl.item(m_BDevStatusName,0));
 											
 											m_OptionElem = (mshtml.IHTMLOptionElement) (m_SelectElem.item(m_SelectElem.selectedIndex, m_SelectElem.selectedIndex));
@@ -1686,7 +1686,7 @@ namespace Torritix.Joplin.MshtmlManager
 											}
 
 											// priority
-											m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_BDevPriorityName));
+											m_ElemColl = m_FrameDoc3.getElementsByName(m_BDevPriorityName);
 											m_SelectElem = (mshtml.IHTMLSelectElement) (m_ElemColl.item(m_BDevPriorityName,0));
 											
 											m_OptionElem = (mshtml.IHTMLOptionElement) (m_SelectElem.item(m_SelectElem.selectedIndex, m_SelectElem.selectedIndex));
@@ -1741,14 +1741,14 @@ namespace Torritix.Joplin.MshtmlManager
 										if(PageName.ToLower()=="set")
 										{
 											// populate the dropdown with items from device list
-											m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_BHddDeviceName));
+											m_ElemColl = m_FrameDoc3.getElementsByName(m_BHddDeviceName);
 											m_SelectElem = (mshtml.IHTMLSelectElement) (m_ElemColl.item(m_BHddDeviceName,0));
 
 											name = DB.Select("boothdd", m_SelectElem.selectedIndex.ToString(), "name");
 											index = DB.Select("boothdd", m_SelectElem.selectedIndex.ToString(), "index");
 
 											// populate the priority
-											m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_BHddPriorityName));
+											m_ElemColl = m_FrameDoc3.getElementsByName(m_BHddPriorityName);
 											m_SelectElem = (mshtml.IHTMLSelectElement) (m_ElemColl.item(m_BHddPriorityName,0));
 						
 											m_OptionElem = (mshtml.IHTMLOptionElement) (m_SelectElem.item(m_SelectElem.selectedIndex, m_SelectElem.selectedIndex));
@@ -1864,7 +1864,7 @@ namespace Torritix.Joplin.MshtmlManager
 
 						for(int indx=0; indx<itemCnt1; indx++)
 						{
-							if((DB.Select("actions", indx.ToString(), "ischecked")=="1" ? 1 : 0)==1)
+							if(DB.Select("actions", indx.ToString(), "ischecked")=="1")
 							{
 								// name
 								flashBIOS = DB.Select("actions", indx.ToString(), "name");
@@ -2099,12 +2099,12 @@ namespace Torritix.Joplin.MshtmlManager
 
 			try
 			{
-				m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_NameNameId+"0"));
+				m_ElemColl = m_FrameDoc3.getElementsByName(m_NameNameId+"0");
 				m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_NameNameId+"0",0));
 
 				m_InputElem.@checked = true;
 
-				m_ElemColl = (mshtml.IHTMLElementCollection)(m_FrameDoc3.getElementsByName(m_TextAreaNameId+"0"));
+				m_ElemColl = m_FrameDoc3.getElementsByName(m_TextAreaNameId+"0");
 				m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_TextAreaNameId+"0",0));
 
 				m_InputElem.value = val;
