@@ -37,7 +37,7 @@ namespace Torritix.Joplin.Main
         /// <summary>
         /// The paths are relative to WorkingDir.
         /// </summary>
-        private const string m_SetNodes2 = "root/command[@name='set']/property";
+        private const string m_SetPropertyNodes = "root/command[@name='set']/property";
         private const string m_DefPack = "DefaultPackage";
         private const string m_UpdateEXE = "update.exe";
         private const string m_StartUpPage = @"ui/index.htm";
@@ -423,9 +423,9 @@ namespace Torritix.Joplin.Main
         /// </summary>
         private void InitializeIECOMObj()
         {
-            UCOMIConnectionPointContainer interface2 = (UCOMIConnectionPointContainer) this.axWebBrowser1.GetOcx();
-            Guid gUID = typeof(SHDocVw.DWebBrowserEvents).GUID;
-            interface2.FindConnectionPoint(ref gUID, out this.icp);
+            UCOMIConnectionPointContainer icpc = (UCOMIConnectionPointContainer) this.axWebBrowser1.GetOcx();
+            Guid guid = typeof(SHDocVw.DWebBrowserEvents).GUID;
+            icpc.FindConnectionPoint(ref guid, out this.icp);
             this.icp.Advise(this, out this.cookie);
         }
 

@@ -34,8 +34,8 @@ namespace Torritix.Joplin.MshtmlManager
 		private const string m_DropDownId = "ddId";
 		private const string m_TextAreaName = "taN";
 		private const string m_TextAreaId = "taId";
-		private const string m_NameNameId = "r";
-		private const string m_TextAreaNameId = "ta";
+		private const string m_ActionChkBoxName = "r";
+		private const string m_ActionTextAreaName = "ta";
 		
 		// bootHdd dropdown entity ID
 		private const string m_BHddDeviceName = "bHddDevN";
@@ -80,7 +80,7 @@ namespace Torritix.Joplin.MshtmlManager
 
 		// constant for handling outcomes
 		private const string m_SetNotSettable = "<No Value>";
-		private const string m_SetNotSettable2 = "Not settable";
+		private const string m_NotSettableText = "Not settable";
 
 		// calculate max frame entities collection
 		private int m_MaxElems;
@@ -688,7 +688,7 @@ namespace Torritix.Joplin.MshtmlManager
 									m_Elem = m_FrameDoc3.getElementById(m_ValueId+x.ToString());
 									try
 									{
-										if(m_Elem.innerText.ToLower() != m_SetNotSettable2.ToLower())
+										if(m_Elem.innerText.ToLower() != m_NotSettableText.ToLower())
 										{
 											string enumStr = GetEnum(m_Elem.innerText.Trim());
 											val=(enumStr=="")?m_Elem.innerText:enumStr;
@@ -746,8 +746,8 @@ namespace Torritix.Joplin.MshtmlManager
 					try
 					{
 						// grab the attributes from the HTML element
-						m_ElemColl = m_FrameDoc3.getElementsByName(m_NameNameId+x.ToString());
-						m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_NameNameId+x.ToString(),0));
+						m_ElemColl = m_FrameDoc3.getElementsByName(m_ActionChkBoxName+x.ToString());
+						m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_ActionChkBoxName+x.ToString(),0));
 						isChecked = m_InputElem.@checked?"1":"0";
 						
 						// get name from the input text
@@ -757,8 +757,8 @@ namespace Torritix.Joplin.MshtmlManager
 						// get value from input textbox
 						if(x==m_IndexOfFEH)
 						{
-							m_ElemColl = m_FrameDoc3.getElementsByName(m_TextAreaNameId+x.ToString());
-							m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_TextAreaNameId+x.ToString(),0));
+							m_ElemColl = m_FrameDoc3.getElementsByName(m_ActionTextAreaName+x.ToString());
+							m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_ActionTextAreaName+x.ToString(),0));
 							val = m_InputElem.value.ToString();
 						}
 						else
@@ -1266,8 +1266,8 @@ namespace Torritix.Joplin.MshtmlManager
 			{
 				try
 				{
-					m_ElemColl = m_FrameDoc3.getElementsByName(m_NameNameId+x.ToString());
-					m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_NameNameId+x.ToString(),0));
+					m_ElemColl = m_FrameDoc3.getElementsByName(m_ActionChkBoxName+x.ToString());
+					m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_ActionChkBoxName+x.ToString(),0));
 					m_InputElem.@checked = DB.Select("actions", x.ToString(), "ischecked")=="1";
 					isChecked = m_InputElem.@checked;
 
@@ -1278,8 +1278,8 @@ namespace Torritix.Joplin.MshtmlManager
 					// get value from input textbox
 					if(x==m_IndexOfFEH)
 					{
-						m_ElemColl = m_FrameDoc3.getElementsByName(m_TextAreaNameId+x.ToString());
-						m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_TextAreaNameId+x.ToString(),0));
+						m_ElemColl = m_FrameDoc3.getElementsByName(m_ActionTextAreaName+x.ToString());
+						m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_ActionTextAreaName+x.ToString(),0));
 						m_InputElem.value = DB.Select("actions", x.ToString(), "value");
 
 						if(isChecked)
@@ -1854,34 +1854,34 @@ namespace Torritix.Joplin.MshtmlManager
 						InitOutXml();
 					}
 
-					string flashBIOS = "";
-					string txt2 = "";
-					int itemCnt1 = DB.Count("actions");
+					string actionName = "";
+					string flashUrl = "";
+					int actionCnt = DB.Count("actions");
 					try
 					{
 						// Write 'actions' command
 						m_XWriter.WriteStartElement("command");
 
-						for(int indx=0; indx<itemCnt1; indx++)
+						for(int indx=0; indx<actionCnt; indx++)
 						{
 							if(DB.Select("actions", indx.ToString(), "ischecked")=="1")
 							{
 								// name
-								flashBIOS = DB.Select("actions", indx.ToString(), "name");
-								m_XWriter.WriteAttributeString("name", flashBIOS);
+								actionName = DB.Select("actions", indx.ToString(), "name");
+								m_XWriter.WriteAttributeString("name", actionName);
 
-								if(flashBIOS.ToLower()=="flash bios")
+								if(actionName.ToLower()=="flash bios")
 								{
 									// get value
-									txt2 = DB.Select("actions", indx.ToString(), "value");
+									flashUrl = DB.Select("actions", indx.ToString(), "value");
 
-									if(txt2 != "")
+									if(flashUrl != "")
 									{
 										// if the resource is online, copy the files to the package location
 										// or the last directory of the package
 										if(DialogResult.Yes == MessageBox.Show("Do you want to download the file now?", "Download File", MessageBoxButtons.YesNo, MessageBoxIcon.Question))
 										{
-											bool dlRes = DownloadFile(txt2, Reg, out fn);
+											bool dlRes = DownloadFile(flashUrl, Reg, out fn);
 
 											if(dlRes)
 											{
@@ -1903,12 +1903,12 @@ namespace Torritix.Joplin.MshtmlManager
 											}
 											else
 											{
-												m_XWriter.WriteAttributeString("url", txt2);
+												m_XWriter.WriteAttributeString("url", flashUrl);
 											}
 										}
 										else
 										{
-											m_XWriter.WriteAttributeString("url", txt2);
+											m_XWriter.WriteAttributeString("url", flashUrl);
 										}
 									}
 								}
@@ -2099,13 +2099,13 @@ namespace Torritix.Joplin.MshtmlManager
 
 			try
 			{
-				m_ElemColl = m_FrameDoc3.getElementsByName(m_NameNameId+"0");
-				m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_NameNameId+"0",0));
+				m_ElemColl = m_FrameDoc3.getElementsByName(m_ActionChkBoxName+"0");
+				m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_ActionChkBoxName+"0",0));
 
 				m_InputElem.@checked = true;
 
-				m_ElemColl = m_FrameDoc3.getElementsByName(m_TextAreaNameId+"0");
-				m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_TextAreaNameId+"0",0));
+				m_ElemColl = m_FrameDoc3.getElementsByName(m_ActionTextAreaName+"0");
+				m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_ActionTextAreaName+"0",0));
 
 				m_InputElem.value = val;
 				m_InputElem.disabled = false;

@@ -17,8 +17,8 @@ namespace Torritix.Joplin.XmlManager
 		private string m_XmlFile, m_PageName;
 		
 		//Xml Tags
-		private const string m_GetSetActionSearchedNode = @"content";
-		private const string m_GetSetActionSearchedNode2 = @"property";
+		private const string m_ContentNode = @"content";
+		private const string m_PropertyNode = @"property";
 
 		private const string m_BootHddNode = @"bootHdd";
 		private const string m_BootDeviceNode = @"bootDev";
@@ -31,7 +31,7 @@ namespace Torritix.Joplin.XmlManager
 
 		private const string m_GetNodes = @"root/command[@name='get']";
 		private const string m_SetNodes = @"root/command[@name='set']";
-		private const string m_SetNodes2 = @"root/command[@name='set']/property";
+		private const string m_SetPropertyNodes = @"root/command[@name='set']/property";
 
 		private const string m_CommandNode = @"command";
 		private const string m_GetNode = @"get";
@@ -99,7 +99,7 @@ namespace Torritix.Joplin.XmlManager
 			{
 				try
 				{
-					if (m_CommandNode.ToLower() == m_XReader.Name.ToString().ToLower() 
+					if (m_CommandNode.ToLower() == m_XReader.Name.ToLower() 
 						&& m_GetNode.ToLower() == m_XReader.GetAttribute("name") 
 						&& m_XReader.NodeType != XmlNodeType.EndElement)
 					{
@@ -108,7 +108,7 @@ namespace Torritix.Joplin.XmlManager
 						// wins.
 						setOk = !getOk;
 					}
-					if (m_CommandNode.ToLower() == m_XReader.Name.ToString().ToLower() 
+					if (m_CommandNode.ToLower() == m_XReader.Name.ToLower() 
 						&& m_SetNode.ToLower() == m_XReader.GetAttribute("name") 
 						&& m_XReader.NodeType != XmlNodeType.EndElement)
 					{
@@ -163,7 +163,7 @@ namespace Torritix.Joplin.XmlManager
 							dbOk &= isBootDevice;
 						}
 					}
-					if (getOk && m_GetSetActionSearchedNode2.ToLower() == m_XReader.Name.ToLower() && m_XReader.NodeType != XmlNodeType.EndElement)
+					if (getOk && m_PropertyNode.ToLower() == m_XReader.Name.ToLower() && m_XReader.NodeType != XmlNodeType.EndElement)
 					{
 						string id = m_DB.Select(m_GetNode, m_XReader.GetAttribute("name"), "id");
 						// For ids 48 and 49 only the checked flag is taken; value, outcome and
@@ -181,7 +181,7 @@ namespace Torritix.Joplin.XmlManager
 								m_DB.Update(m_SetNode, m_XReader.GetAttribute("name").Trim(), id.Trim(), m_XReader.GetAttribute("name").Trim(), m_XReader.GetAttribute("value").Trim(), m_XReader.GetAttribute("outcome").Trim(), m_XReader.GetAttribute("errorcode").Trim(), m_XReader.GetAttribute("ischecked").Trim());
 						}
 					}
-					if (setOk && m_GetSetActionSearchedNode2.ToLower() == m_XReader.Name.ToLower() && m_XReader.NodeType != XmlNodeType.EndElement)
+					if (setOk && m_PropertyNode.ToLower() == m_XReader.Name.ToLower() && m_XReader.NodeType != XmlNodeType.EndElement)
 					{
 						string id = m_DB.Select(m_SetNode, m_XReader.GetAttribute("name"), "id");
 						if ( id != "")
@@ -197,7 +197,7 @@ namespace Torritix.Joplin.XmlManager
 			XmlDocument xDoc1 = new XmlDocument();
 			xDoc1.XmlResolver = null;
 			xDoc1.Load(m_XmlFile);
-			XmlNodeList xNodeList1 = xDoc1.SelectNodes(m_SetNodes2);
+			XmlNodeList xNodeList1 = xDoc1.SelectNodes(m_SetPropertyNodes);
 			if (xNodeList1.Count == 0)
 			{
 				m_DB.Synchronize(m_SetNode, m_GetNode, m_DB);
@@ -230,7 +230,7 @@ namespace Torritix.Joplin.XmlManager
 					switch (tableType.ToLower())
 					{
 						case m_GetNode:
-							if (m_GetSetActionSearchedNode.ToLower() == m_XReader.Name.ToLower() && m_XReader.NodeType != XmlNodeType.EndElement)
+							if (m_ContentNode.ToLower() == m_XReader.Name.ToLower() && m_XReader.NodeType != XmlNodeType.EndElement)
 							{
 								// dbOk reflects only the most recent content insert.
 								dbOk = m_DB.Insert(tableType, m_XReader.GetAttribute("id").Trim(), m_XReader.GetAttribute("title").Trim(), m_XReader.GetAttribute("value").Trim(), m_XReader.GetAttribute("outcome").Trim(), m_XReader.GetAttribute("errorcode").Trim(), m_XReader.GetAttribute("ischecked").Trim());
@@ -283,7 +283,7 @@ namespace Torritix.Joplin.XmlManager
 							}
 							break;
 						case m_SetNode:
-							if (m_GetSetActionSearchedNode.ToLower() == m_XReader.Name.ToLower() && m_XReader.NodeType != XmlNodeType.EndElement)
+							if (m_ContentNode.ToLower() == m_XReader.Name.ToLower() && m_XReader.NodeType != XmlNodeType.EndElement)
 							{
 								dbOk = m_DB.Insert(tableType, m_XReader.GetAttribute("id").Trim(), m_XReader.GetAttribute("title").Trim(), m_XReader.GetAttribute("value").Trim(), m_XReader.GetAttribute("outcome").Trim(), m_XReader.GetAttribute("errorcode").Trim(), m_XReader.GetAttribute("ischecked").Trim());
 							}
@@ -332,7 +332,7 @@ namespace Torritix.Joplin.XmlManager
 							}
 							break;
 						case "actions":
-							if (m_GetSetActionSearchedNode.ToLower() == m_XReader.Name.ToLower() && m_XReader.NodeType != XmlNodeType.EndElement)
+							if (m_ContentNode.ToLower() == m_XReader.Name.ToLower() && m_XReader.NodeType != XmlNodeType.EndElement)
 							{
 								dbOk = m_DB.Insert(tableType, m_XReader.GetAttribute("id").Trim(), m_XReader.GetAttribute("title").Trim(), m_XReader.GetAttribute("value").Trim(), m_XReader.GetAttribute("ischecked").Trim());
 							}
