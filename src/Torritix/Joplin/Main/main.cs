@@ -116,13 +116,12 @@ namespace Torritix.Joplin.Main
                     string fromInfo = info[info.GetUpperBound(0)];
                     int indexOfDot = toInfo.IndexOf('.');
                     int indexOfEqualSign = fromInfo.IndexOf('=');
-                    // The length arithmetic reduces to Substring(0, indexOfDot): "set.htm" gives
-                    // "set". A name without '.' makes indexOfDot -1, the call throws, and the
-                    // catch below ends the handler.
-                    this.m_PageM.PageTo = toInfo.Substring(0, toInfo.Length - (toInfo.Length - indexOfDot));
+                    // "set.htm" gives "set". A name without '.' makes indexOfDot -1, the call
+                    // throws, and the catch below ends the handler.
+                    this.m_PageM.PageTo = toInfo.Substring(0, indexOfDot);
                     // With no '=' the index is -1 and the whole of fromInfo is taken; "from=get"
                     // gives "get".
-                    this.m_PageM.PageFrom = fromInfo.Substring(indexOfEqualSign + 1, (fromInfo.Length - indexOfEqualSign) - 1);
+                    this.m_PageM.PageFrom = fromInfo.Substring(indexOfEqualSign + 1);
                     // The "get", "set" and "actions" cases save the state of the page being left
                     // before the navigation continues.
                     switch (this.m_PageM.PageFrom.ToLower())
@@ -374,12 +373,12 @@ namespace Torritix.Joplin.Main
             this.menuItem2 = new MenuItem();
             this.menuItem3 = new MenuItem();
             this.axWebBrowser1.BeginInit();
-            base.SuspendLayout();
+            this.SuspendLayout();
             this.axWebBrowser1.Dock = DockStyle.Fill;
             this.axWebBrowser1.Enabled = true;
             this.axWebBrowser1.Location = new Point(0, 0);
             this.axWebBrowser1.OcxState = (AxHost.State)resources.GetObject("axWebBrowser1.OcxState");
-            this.axWebBrowser1.Size = new Size(0x3f8, 0x2c9);
+            this.axWebBrowser1.Size = new Size(1016, 713);
             this.axWebBrowser1.TabIndex = 1;
             this.axWebBrowser1.NavigateComplete2 += new DWebBrowserEvents2_NavigateComplete2EventHandler(this.axWebBrowser1_NavigateComplete2);
             this.axWebBrowser1.DocumentComplete += new DWebBrowserEvents2_DocumentCompleteEventHandler(this.DocumentComplete);
@@ -394,17 +393,17 @@ namespace Torritix.Joplin.Main
             this.menuItem3.Index = 1;
             this.menuItem3.Text = "&About";
             this.menuItem3.Click += new EventHandler(this.menuItem3_Click);
-            base.AutoScaleBaseSize = new Size(5, 13);
-            base.ClientSize = new Size(0x3f8, 0x2c9);
-            base.Controls.Add(this.axWebBrowser1);
-            base.Icon = (Icon) resources.GetObject("$this.Icon");
-            base.Menu = this.mainMenu1;
-            base.Name = "main";
-            base.StartPosition = FormStartPosition.CenterScreen;
+            this.AutoScaleBaseSize = new Size(5, 13);
+            this.ClientSize = new Size(1016, 713);
+            this.Controls.Add(this.axWebBrowser1);
+            this.Icon = (Icon) resources.GetObject("$this.Icon");
+            this.Menu = this.mainMenu1;
+            this.Name = "main";
+            this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "Torritix Client Configuration Utility";
-            base.Load += new EventHandler(this.Form1_Load);
+            this.Load += new EventHandler(this.Form1_Load);
             this.axWebBrowser1.EndInit();
-            base.ResumeLayout(false);
+            this.ResumeLayout(false);
         }
 
         /// <summary>
