@@ -108,18 +108,18 @@ namespace Torritix.Joplin.DB {
 			{
 				for (i = 0; i < m_SetTable.Count; i++)
 				{
-					// A new row is built from the source so the values are passed through Update
-					// and its errorcode rule, rather than sharing the row object.
-					GetSetRow getRow = new GetSetRow(((GetSetRow)m_SetTable[i]).Id, ((GetSetRow)m_SetTable[i]).Name, ((GetSetRow)m_SetTable[i]).Value, ((GetSetRow)m_SetTable[i]).Outcome, ((GetSetRow)m_SetTable[i]).Errorcode, ((GetSetRow)m_SetTable[i]).IsChecked);
-                    DB.Update("get", getRow.Id, getRow.Id, getRow.Name, getRow.Value, getRow.Outcome, getRow.Errorcode, getRow.IsChecked);
+					// The values are passed through Update and its errorcode rule, rather than
+					// sharing the row object.
+					GetSetRow row = (GetSetRow)m_SetTable[i];
+                    DB.Update("get", row.Id, row.Id, row.Name, row.Value, row.Outcome, row.Errorcode, row.IsChecked);
 				}
 			}
 			else if (table1.ToLower() == "set" && table2.ToLower() == "get")
 			{
 				for (i = 0; i < m_GetTable.Count; i++)
 				{
-					GetSetRow setRow = new GetSetRow(((GetSetRow)m_GetTable[i]).Id, ((GetSetRow)m_GetTable[i]).Name, ((GetSetRow)m_GetTable[i]).Value, ((GetSetRow)m_GetTable[i]).Outcome, ((GetSetRow)m_GetTable[i]).Errorcode, ((GetSetRow)m_GetTable[i]).IsChecked);
-                    DB.Update("set", setRow.Id, setRow.Id, setRow.Name, setRow.Value, setRow.Outcome, setRow.Errorcode, setRow.IsChecked);
+					GetSetRow row = (GetSetRow)m_GetTable[i];
+                    DB.Update("set", row.Id, row.Id, row.Name, row.Value, row.Outcome, row.Errorcode, row.IsChecked);
 				}
 			}
 		}
