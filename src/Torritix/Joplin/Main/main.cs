@@ -401,7 +401,7 @@ namespace Torritix.Joplin.Main
             this.Name = "main";
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "Torritix Client Configuration Utility";
-            this.Load += new EventHandler(this.Form1_Load);
+            this.Load += new EventHandler(this.main_Load);
             this.axWebBrowser1.EndInit();
             this.ResumeLayout(false);
         }
@@ -428,7 +428,7 @@ namespace Torritix.Joplin.Main
             this.icp.Advise(this, out this.cookie);
         }
 
-        private void Form1_Load(object sender, EventArgs e)
+        private void main_Load(object sender, EventArgs e)
         {
             try
             {
