@@ -2099,13 +2099,13 @@ namespace Torritix.Joplin.MshtmlManager
 
 			try
 			{
-				m_ElemColl = m_FrameDoc3.getElementsByName(m_ActionChkBoxName+"0");
-				m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_ActionChkBoxName+"0",0));
+				m_ElemColl = m_FrameDoc3.getElementsByName(m_ActionChkBoxName+m_IndexOfFEH);
+				m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_ActionChkBoxName+m_IndexOfFEH,0));
 
 				m_InputElem.@checked = true;
 
-				m_ElemColl = m_FrameDoc3.getElementsByName(m_ActionTextAreaName+"0");
-				m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_ActionTextAreaName+"0",0));
+				m_ElemColl = m_FrameDoc3.getElementsByName(m_ActionTextAreaName+m_IndexOfFEH);
+				m_InputElem = (mshtml.IHTMLInputElement) (m_ElemColl.item(m_ActionTextAreaName+m_IndexOfFEH,0));
 
 				m_InputElem.value = val;
 				m_InputElem.disabled = false;
